@@ -1,0 +1,3 @@
+namespace Qualeria.Calculation.Common.Dtos
+{
+}

@@ -1,0 +1,13 @@
+#region
+
+using System;
+
+#endregion
+
+namespace Qualeria.Calculation.Common.Dtos
+{
+    public class RootSumsUpdated
+    {
+        public Guid CalculationId { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using Qualeria.Calculation.Common.Interfaces;
+using Newtonsoft.Json;
+
+
+// ReSharper disable once CheckNamespace
+namespace Qualeria.Calculation.Common.Fast
+{
+    public  class NobbLinkRemoved : OperationBase<INobbLink>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Qualeria.Calculation.Common.Interfaces
+{
+    public interface ICanResetPropertyChangedHandler
+    {
+        Guid ID { get; }
+
+        void ResetPropertyChangedHandler();
+    }
+}

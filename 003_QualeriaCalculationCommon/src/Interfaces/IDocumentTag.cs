@@ -1,0 +1,7 @@
+namespace Qualeria.Calculation.Common.Interfaces
+{
+    public interface IDocumentTag
+    {
+        IDocument Document { get; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Qualeria.Calculation.Common.Interfaces
+{
+    public interface IHaveFactorConnection
+    {
+        String FactorTableID { get; set; }
+        bool IsGraduationEnabled { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Qualeria.Calculation.Common.Interfaces
+{
+    public interface IHaveIfcConnection
+    {
+        string IfcDrawingID { get; set; }
+
+        string IfcReference { get; set; }
+
+        string IfcDrawingType { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using Qualeria.Utilities;
+using System.Collections.Generic;
+
+namespace Qualeria.Calculation.Common.Interfaces
+{
+    public interface IHaveOutEdges
+    {
+        IEnumerable<ICalculationEdge> OutEdges { get; }
+
+        ObservableEnumerable<ICalculationEdge> FilteredEdges { get; }
+
+        void ResetFilteredEdges(bool recursive);
+    }
+}

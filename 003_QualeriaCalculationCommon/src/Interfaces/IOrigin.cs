@@ -1,0 +1,11 @@
+using System;
+
+namespace Qualeria.Calculation.Common.Interfaces
+{
+    public interface IOrigin
+    {
+        Guid OriginID { get; set; }
+
+        bool? OriginIDIsPriceBank { get; set; }
+    }
+}

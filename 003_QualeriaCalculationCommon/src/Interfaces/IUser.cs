@@ -1,0 +1,9 @@
+using System;
+
+namespace Qualeria.Calculation.Common.Interfaces
+{
+    public interface IUser
+    {
+        Guid? ID { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Qualeria.Calculation.Common.Markup
+{
+    public enum MarkupSource
+    {
+        Manual,
+        Chapters,
+        RoadProcess,
+        RailProcess
+    }
+}

@@ -1,0 +1,14 @@
+namespace Qualeria.Calculation.Common
+{
+    public class MenuRoot : MenuRootBase<MenuItem>
+    {
+        #region Constructors
+
+        public MenuRoot()
+           : base()
+        {
+        }
+
+        #endregion
+    }
+}

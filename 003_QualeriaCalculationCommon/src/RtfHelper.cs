@@ -1,0 +1,8 @@
+using Qualeria.Calculation.Common;
+
+namespace Qualeria.Calculation.Common
+{
+    public class RtfHelper
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Qualeria.Calculation.Common.Utils.Tags
+{
+    public enum FilterAction
+    {
+        Intersection,
+        Union
+    }
+}

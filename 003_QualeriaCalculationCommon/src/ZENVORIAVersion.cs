@@ -1,0 +1,8 @@
+namespace Qualeria.Calculation.Common
+{
+    public class ZENVORIAVersion
+    {
+        public string AssemblyVersion { get; set; }
+        public int DatabaseVersion { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace Qualeria.Calculation.Common
+{
+    public class ZenvoriaMenuItemComparer : IEqualityComparer<MenuItem>
+    {
+        public bool Equals(MenuItem x, MenuItem y)
+        {
+            return x.Number == y.Number;
+        }
+
+        public int GetHashCode(MenuItem obj)
+        {
+            return obj.Number?.GetHashCode() ?? 0;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Qualeria.Calculation.TestApplication
+{
+    public interface ICloseable
+    {
+        void Close();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Qualeria.Integration.Registers.Cvr
+{
+    public class CvrOwners
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Qualeria.Production.Common;
+
+public enum PaymentPlanErrorCode
+{
+	PaymentPlanNotValid,
+	PaymentPlanUnavailable
+}

@@ -1,0 +1,9 @@
+namespace ZendaRa
+{
+	public class WebLicenseInfo
+	{
+		public string LicenseKey;
+		public string ErrorMessage;
+		public int ErrorCode;
+	}
+}
