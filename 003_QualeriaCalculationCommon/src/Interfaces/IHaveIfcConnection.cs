@@ -7,5 +7,7 @@ namespace Qualeria.Calculation.Common.Interfaces
         string IfcReference { get; set; }
 
         string IfcDrawingType { get; set; }
+
+        int AreaCalculationType { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Qualeria.Calculation.Common.Format;
 
 namespace Qualeria.Calculation.Common.Interfaces
 {

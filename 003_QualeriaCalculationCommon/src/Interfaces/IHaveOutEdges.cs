@@ -7,6 +7,8 @@ namespace Qualeria.Calculation.Common.Interfaces
     {
         IEnumerable<ICalculationEdge> OutEdges { get; }
 
+        IEnumerable<ICalculationEdge> OrderedOutEdges { get; }
+
         ObservableEnumerable<ICalculationEdge> FilteredEdges { get; }
 
         void ResetFilteredEdges(bool recursive);

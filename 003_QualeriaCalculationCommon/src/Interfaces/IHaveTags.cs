@@ -8,5 +8,7 @@ namespace Qualeria.Calculation.Common.Interfaces
         public bool NoSelectedTags { get; }
 
         public IEnumerable<ISelectedTag> Tags { get; }
+
+        IEnumerable<ISelectedTag> SelectedTags { get; }
     }
 }

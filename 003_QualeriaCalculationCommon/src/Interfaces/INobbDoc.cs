@@ -13,5 +13,11 @@ namespace Qualeria.Calculation.Common.Interfaces
         string Type { get; }
 
         string NobbNumber { get; }
+
+        string Name { get; }
+
+        IDocument Document { get; }
+
+        void SetDocumentEntity(IDocument document);
     }
 }

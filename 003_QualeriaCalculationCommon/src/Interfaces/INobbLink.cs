@@ -11,5 +11,7 @@ namespace Qualeria.Calculation.Common.Interfaces
         Guid OwnerID { get; }
 
         INobbDoc NobbDoc { get; }
+
+        void SetNobbDocEntity(INobbDoc nobbDoc);
     }
 }

@@ -10,6 +10,8 @@ namespace Qualeria.Calculation.Common.Interfaces
     {
         int? InOutCode { get; set; }
 
+        double? DiscountPercentage { get; set; }
+
         string PriceSource { get; }
 
         public string MilestoneName { get; set; }

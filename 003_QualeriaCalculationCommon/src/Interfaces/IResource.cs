@@ -9,6 +9,12 @@ namespace Qualeria.Calculation.Common.Interfaces
     {
         ResourceKind Kind { get; set; }
 
+        string Code { get; set; }
+
+        IArticle Article { get; set; }
+
+        double? DiscountPercentage { get; set; }
+
         bool IsSalary { get; }
 
         bool? IsPrecut { get; set; }

@@ -9,5 +9,7 @@ namespace Qualeria.Calculation.Common.Interfaces
         Guid ID { get; }
 
         Guid ObjectID { get; set; }
+
+        IAssignedTag AssignedTag { get; }
     }
 }

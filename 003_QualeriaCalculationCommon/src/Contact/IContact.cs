@@ -1,0 +1,7 @@
+namespace Qualeria.Calculation.Common.Contact.Interfaces
+{
+    public interface IContact
+    {
+        string EMail { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Qualeria.Calculation.Common.Interfaces
+{
+    /// <summary>
+    /// The signed-in user's authentication.
+    /// </summary>
+    public interface IAuthentication
+    {
+        IUser User { get; }
+    }
+}

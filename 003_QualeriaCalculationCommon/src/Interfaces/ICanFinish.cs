@@ -1,0 +1,7 @@
+namespace Qualeria.Calculation.Common.Interfaces
+{
+    public interface ICanFinish
+    {
+        bool IsFinished { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Qualeria.Calculation.Common.Interfaces
+{
+    public interface IDatabaseSettings
+    {
+    }
+}
