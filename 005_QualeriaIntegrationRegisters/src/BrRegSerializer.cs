@@ -6,7 +6,7 @@ using System.Text.Json;
 
 namespace Qualeria.Integration.Registers
 {
-    class BrRegSerializer : IRestSerializer
+    class BrRegSerializer : IRestSerializer, ISerializer, IDeserializer
     {
         public string ContentType { get; set; } = "application/json";
         private JsonSerializerOptions _options;

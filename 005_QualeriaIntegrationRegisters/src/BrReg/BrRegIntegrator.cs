@@ -12,6 +12,8 @@ namespace Qualeria.Integration.Registers.BrReg
 {
     public class BrRegIntegrator
     {
+        public static string BaseUrl { get; set; } = "https://data.brreg.no/enhetsregisteret/api/";
+
         public static Enhet GetBrRegData(string orgNo, bool forceUpdate = false)
         {
             try
@@ -53,7 +55,7 @@ namespace Qualeria.Integration.Registers.BrReg
         {
             try
             {
-                var url = "https://data.brreg.no/enhetsregisteret/api/";
+                var url = BaseUrl;
                 var options = new RestClientOptions(url) { BaseUrl = new Uri(url) };
                 var client = new RestClient(options,
                     configureSerialization: c => c.UseSerializer(() => new BrRegSerializer()));

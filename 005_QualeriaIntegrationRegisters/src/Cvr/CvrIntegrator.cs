@@ -8,7 +8,7 @@ namespace Qualeria.Integration.Registers.Cvr
     public class CvrIntegrator
     {
         private readonly CvrValidator _validator = new CvrValidator();
-        private const string BaseUri = "http://cvrapi.dk/api";
+        public string BaseUri { get; set; } = "http://cvrapi.dk/api";
         private const string CompanyName = "Sample Vendor";
         private const string ProjectName = "SmartKalk";
         private const string ContactName = "Example Contact";

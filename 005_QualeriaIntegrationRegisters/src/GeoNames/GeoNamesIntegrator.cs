@@ -9,11 +9,13 @@ namespace Qualeria.Integration.Registers.GeoNames
 {
     public class GeoNamesIntegrator
     {
+        public static string BaseUrl { get; set; } = "http://api.geonames.org";
+
         public static PostalCode SearchZipCode(string country, string zipCode)
         {
             try
             {
-                var url = "http://api.geonames.org";
+                var url = BaseUrl;
                 var options = new RestClientOptions(url) { BaseUrl = new Uri(url), Timeout = TimeSpan.FromMilliseconds(5000) };
                 var client = new RestClient(options);
 

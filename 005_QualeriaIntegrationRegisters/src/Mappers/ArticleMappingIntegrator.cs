@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using RestSharp;
 using RestSharp.Authenticators;
 using Qualeria.Utilities;
-using Qualeria.Integration.Registers.Mappers.Dtos;
+using static Qualeria.Integration.Registers.Mappers.Dtos;
 using System.Net.Http;
 using System.Threading.Tasks;
 

@@ -6,7 +6,7 @@ using System.Text.Json;
 
 namespace Qualeria.Integration.Registers.Ssb
 {
-    class SsbDeSerializer : IRestSerializer
+    class SsbDeSerializer : IRestSerializer, ISerializer, IDeserializer
     {
         public string ContentType { get; set; } = "application/json";
         private JsonSerializerOptions _options;
