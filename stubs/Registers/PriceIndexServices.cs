@@ -17,7 +17,7 @@ namespace Qualeria.Registers.StandIn
                 var dataset = ssb[id];
                 if ( dataset == null )
                 {
-                    return StandInServer.Error( $"dataset {id} not found", 404 );
+                    return Results.Text( $"Dataset {id} not found", "text/plain", statusCode: 404 );
                 }
 
                 var subjects = dataset["subjects"].AsArray();

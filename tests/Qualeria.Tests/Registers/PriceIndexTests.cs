@@ -1,0 +1,46 @@
+using Qualeria.Integration.Registers.Ssb;
+using Xunit;
+
+namespace Qualeria.Tests.Registers
+{
+    public class PriceIndexTests
+    {
+        public PriceIndexTests()
+        {
+            RegistersStandIn.Start();
+        }
+
+        [Fact]
+        public void Ssb_default_index_comes_newest_first_per_work_type()
+        {
+            var source = PriceIndexRepository.GetSources().Single( s => s.Id == PriceIndexRepository.DefaultIndexId );
+
+            var data = new PriceIndexRepository( RegistersStandIn.Url( "Ssb" ) ).GetData( source );
+
+            var total = data[PriceIndexRepository.DefaultIndexName].Indices;
+            Assert.Equal( 14, total.Count );
+            Assert.Equal( ( 2024, 2, 134.2 ), ( total[0].Year, total[0].Month, total[0].Index ) );
+            Assert.Equal( ( 2023, 1, 128.4 ), ( total[13].Year, total[13].Month, total[13].Index ) );
+            var plumbing = data["Byggjekostnadsindeks for bustader i alt (2015=100) - Røyrleggjararbeid"].Indices;
+            Assert.Equal( ( 2024, 1, 140.6 ), ( plumbing[0].Year, plumbing[0].Month, plumbing[0].Index ) );
+        }
+
+        [Fact]
+        public void Ssb_unknown_dataset_throws()
+        {
+            var source = new IndexSource { Id = 1, Name = "Unknown" };
+
+            Assert.Throws<InvalidOperationException>( () => new PriceIndexRepository( RegistersStandIn.Url( "Ssb" ) ).GetData( source ) );
+        }
+
+        [Fact]
+        public void StatBank_index_comes_oldest_first_by_quarter()
+        {
+            var data = new Qualeria.Integration.Registers.StatBank.PriceIndexRepository( RegistersStandIn.Url( "StatBank" ) ).GetData();
+
+            Assert.Equal( new[] { 121.3, 122.0, 122.4, 123.1, 124.0 }, data.Indices.Select( i => i.Index ) );
+            Assert.Equal( ( 2023, 3 ), ( data.Indices[0].Year, data.Indices[0].Month ) );
+            Assert.Equal( ( 2024, 3 ), ( data.Indices[4].Year, data.Indices[4].Month ) );
+        }
+    }
+}
