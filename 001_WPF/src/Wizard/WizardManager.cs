@@ -13,7 +13,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Qualeria.Utilities;
 using System.Linq;
-using Seekford.Infrastructure.Commanding;
+using Zaltaren.Infrastructure.Commanding;
 using System.Windows.Input;
 #pragma warning disable 1591
 
