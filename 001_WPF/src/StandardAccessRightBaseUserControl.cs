@@ -127,6 +127,31 @@ namespace WPF
             }
         }
 
+        /// <summary>
+        /// Hands this control's Access on to every access-right control below it in the logical
+        /// tree, e.g. the parts of a wizard page, so they show the same rights.
+        /// </summary>
+        public void ApplyAccessOnChildren()
+        {
+            ApplyAccessOnChildren(this);
+        }
+
+        private void ApplyAccessOnChildren(DependencyObject parent)
+        {
+            foreach (object child in LogicalTreeHelper.GetChildren(parent))
+            {
+                if (child is IAccessRightControl control)
+                {
+                    control.Access = Access;
+                }
+
+                if (child is DependencyObject dependencyObject)
+                {
+                    ApplyAccessOnChildren(dependencyObject);
+                }
+            }
+        }
+
         #region INotify Implementation
 
         public event PropertyChangedEventHandler PropertyChanged;
