@@ -1,0 +1,54 @@
+/*
+ * Error reports by e-mail: the application facts as text, and a message opened in the user's
+ * mail program through a mailto: link.
+ */
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Text;
+using System.Windows;
+using WPF;
+
+namespace Qualeria.Utilities.Desktop
+{
+    public static class MailHelper
+    {
+        /// <summary>
+        /// One "Name: value" line per fact, e.g. "Server: SQL01".
+        /// </summary>
+        public static string BuildApplicationInfoString(ZenvoriaApplicationVersionInfo versionInfo)
+        {
+            var sb = new StringBuilder();
+            foreach (var property in typeof(ZenvoriaApplicationVersionInfo).GetProperties())
+            {
+                sb.AppendLine(string.Format("{0}: {1}", property.Name, property.GetValue(versionInfo)));
+            }
+
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// Opens a new message to the address ("name@host" or "mailto:name@host") in the default mail
+        /// program. A mailto: link cannot carry files, so attachment paths are listed at the end of
+        /// the body. A failure to start the mail program is shown over the owner.
+        /// </summary>
+        public static void SendMail(Window owner, string to, string subject, string body, IEnumerable<string> attachments)
+        {
+            string address = to.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase) ? to.Substring("mailto:".Length) : to;
+            if (attachments != null)
+            {
+                body += Environment.NewLine + string.Join(Environment.NewLine, attachments);
+            }
+
+            string uri = string.Format("mailto:{0}?subject={1}&body={2}", address, Uri.EscapeDataString(subject ?? ""), Uri.EscapeDataString(body ?? ""));
+            try
+            {
+                Process.Start(new ProcessStartInfo(uri) { UseShellExecute = true });
+            }
+            catch (Exception ex)
+            {
+                WPFCommonDialogs.ShowErrorDialog(owner, ex.Message);
+            }
+        }
+    }
+}
