@@ -4,7 +4,6 @@
  * conversions with the same id reload that XAML instead of converting the text again. The cache is
  * keyed by id alone, so new text under an already cached id keeps showing the cached version.
  */
-using Qualeria.I18N;
 using Qualeria.Utilities.Desktop;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@
  * and ConvertBack therefore behave identically, and Invert is applied through one helper on both
  * paths.
  */
-using Qualeria.I18N;
 using Localization;
 using System;
 using System.Globalization;
