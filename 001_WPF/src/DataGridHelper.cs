@@ -64,7 +64,7 @@ namespace WPF
             }
         }
 
-        public static void SetDoubleClickCommand(UIElement element, Boolean value)
+        public static void SetDoubleClickCommand(UIElement element, ICommand value)
         {
             element.SetValue(DoubleClickCommandProperty, value);
         }
