@@ -360,7 +360,7 @@ namespace Qualeria.Calculation.Common
 
             if (!edge.Target.InEdges.Any(i => i.ID == edge.ID))
             {
-                edge.Target.InEdges.Add(edge);
+                ((FastItem)edge.Target).InEdges.Add(edge);
             }
             edge.Source.AddOutEdge(edge, triggerEdgeAddedEvent);
 
@@ -546,20 +546,20 @@ namespace Qualeria.Calculation.Common
                 QuantityZenvoria = item.QuantityZenvoria,
                 QuantityTariff = item.QuantityTariff,
                 QuantityString = item.QuantityString,
-                SalesPrice = item.SalesPrice ?? 0m,
-                UnitSalesPrice = item.UnitSalesPrice ?? 0m,
-                FullCost = item.FullCost ?? 0m,
-                SalaryCost = item.SalaryCost ?? 0m,
-                MaterialCost = item.MaterialCost ?? 0m,
-                SubcontractorCost = item.SubcontractorCost ?? 0m,
-                UnitFullCost = item.UnitFullCost ?? 0m,
-                Consumption = item.Consumption ?? 0m,
-                TimeConsumption = item.TimeConsumptionGross ?? 0m,
-                UnitTimeConsumption = item.UnitTimeConsumptionGross ?? 0m,
+                SalesPrice = item.SalesPrice ?? 0d,
+                UnitSalesPrice = item.UnitSalesPrice ?? 0d,
+                FullCost = item.FullCost ?? 0d,
+                SalaryCost = item.SalaryCost ?? 0d,
+                MaterialCost = item.MaterialCost ?? 0d,
+                SubcontractorCost = item.SubcontractorCost ?? 0d,
+                UnitFullCost = item.UnitFullCost ?? 0d,
+                Consumption = item.Consumption ?? 0d,
+                TimeConsumption = item.TimeConsumptionGross ?? 0d,
+                UnitTimeConsumption = item.UnitTimeConsumptionGross ?? 0d,
                 Factor = item.Factor,
                 TariffData = item.TariffData,
                 IsOptional = item.TargetOptional,
-                Gwp = item.Gwp ?? 0m
+                Gwp = item.Gwp ?? 0d
             };
         }
 

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Qualeria.Calculation.Common.Utils;
+using Qualeria.Calculation.Common.Menu;
 
 namespace Qualeria.Calculation.Common.Extensions
 {

@@ -52,6 +52,41 @@ namespace Qualeria.Calculation.Common.Extensions
             .Sum(edge => edge.UnitTimeConsumption);
         }
 
+        public static Double GetSalaryFullCostSubTotal(this ICalculationRoot root)
+        {
+            return root.FilteredEdges
+            .Where(e => !e.Target.Optional && !e.Target.IsChange())
+            .Sum(edge => edge.SalaryCost);
+        }
+
+        public static Double GetMaterialFullCostSubTotal(this ICalculationRoot root)
+        {
+            return root.FilteredEdges
+            .Where(e => !e.Target.Optional && !e.Target.IsChange())
+            .Sum(edge => edge.MaterialCost);
+        }
+
+        public static Double GetSubcontractorFullCostSubTotal(this ICalculationRoot root)
+        {
+            return root.FilteredEdges
+            .Where(e => !e.Target.Optional && !e.Target.IsChange())
+            .Sum(edge => edge.SubcontractorCost);
+        }
+
+        public static Double GetGwpSubTotal(this ICalculationRoot root)
+        {
+            return root.FilteredEdges
+            .Where(e => !e.Target.Optional && !e.Target.IsChange())
+            .Sum(edge => edge.Gwp);
+        }
+
+        public static Double GetWeightSubTotal(this ICalculationRoot root)
+        {
+            return root.FilteredEdges
+            .Where(e => !e.Target.Optional && !e.Target.IsChange())
+            .Sum(edge => edge.Weight);
+        }
+
         #endregion
 
         #region EndreMerkostnad
@@ -132,6 +167,52 @@ namespace Qualeria.Calculation.Common.Extensions
                 edge => edge.TimeConsumption
             );
         }
+        public static Double GetSalaryCost(this ICalculationRoot root)
+        {
+            return root.OutEdges
+            .Where(e => !e.Target.Optional && !e.Target.IsChange())
+            .Sum(edge => edge.SalaryCost);
+        }
+        public static Double GetMaterialCost(this ICalculationRoot root)
+        {
+            return root.OutEdges
+            .Where(e => !e.Target.Optional && !e.Target.IsChange())
+            .Sum(edge => edge.MaterialCost);
+        }
+        public static Double GetSubcontractorCost(this ICalculationRoot root)
+        {
+            return root.OutEdges
+            .Where(e => !e.Target.Optional && !e.Target.IsChange())
+            .Sum(edge => edge.SubcontractorCost);
+        }
+        public static Double GetGwp(this ICalculationRoot root)
+        {
+            return root.OutEdges
+            .Where(e => !e.Target.Optional && !e.Target.IsChange())
+            .Sum(edge => edge.Gwp);
+        }
+        public static Double GetGwpHeated(this ICalculationRoot root)
+        {
+            // The heated share is kept on the Fast edges only.
+            return root.OutEdges
+            .Where(e => !e.Target.Optional && !e.Target.IsChange())
+            .Sum(edge => (edge as Fast.DTOs.FastEdge)?.GwpHeated ?? 0);
+        }
+        public static Double GetWeight(this ICalculationRoot root)
+        {
+            return root.OutEdges
+            .Where(e => !e.Target.Optional && !e.Target.IsChange())
+            .Sum(edge => edge.Weight);
+        }
+        /// <summary>
+        /// The hours of the given post edges without time additions.
+        /// </summary>
+        public static Double GetBasicTimeConsumption(this ICalculationRoot root, IEnumerable<ICalculationEdge> postEdges)
+        {
+            return postEdges?
+            .Where(e => !e.Target.Optional && !e.IsConnectedToOptional())
+            .Sum(edge => edge.TimeConsumptionGross) ?? 0;
+        }
         public static Double GetSumTotal(this ICalculationRoot root, IEnumerable<IResource> allResources, double salesPrice)
         {
             Double totalSalesPrice = 0;
@@ -156,6 +237,29 @@ namespace Qualeria.Calculation.Common.Extensions
         {
             var sumtotal = salesPrice;
             return sumtotal - fullCost;
+        }
+
+        /// <summary>
+        /// The cost addition in percent of the full cost; 0 without a full cost.
+        /// </summary>
+        public static Double GetSumCostAdditionPercentage(this ICalculationRoot root, double salesPrice, double fullCost)
+        {
+            return fullCost.Equals(0.0) ? 0.0 : Math.Round(root.GetSumCostAddition(salesPrice, fullCost) / fullCost * 100.0, 2);
+        }
+
+        /// <summary>
+        /// The coverage ratio (DG): the cost addition in percent of the sales price; 0 without a sales price.
+        /// </summary>
+        public static double? CalculateDG(this ICalculationRoot root, double fullCost, double salesPrice)
+        {
+            return salesPrice.Equals(0.0) ? 0.0 : Math.Round(root.GetSumCostAddition(salesPrice, fullCost) / salesPrice * 100.0, 2);
+        }
+
+        public static double? GetGwpEstimatePerM2(this ICalculationRoot root)
+        {
+            double? gfa = root.CalculationSettings.GrossFloorArea;
+
+            return gfa != null ? root.GetGwp() / gfa : 0;
         }
 
         public static double? GetSumEstimatePerM2(this ICalculationRoot root)

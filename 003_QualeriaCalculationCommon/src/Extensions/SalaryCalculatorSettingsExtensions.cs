@@ -1,6 +1,4 @@
 using Qualeria.Calculation.Common.Dtos;
-using Qualeria.Calculation.Common.Enums;
-using Qualeria.Calculation.Common.Helpers;
 
 namespace Qualeria.Calculation.Common.Extensions;
 

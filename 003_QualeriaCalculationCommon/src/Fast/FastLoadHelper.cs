@@ -4,8 +4,6 @@ using System.Linq;
 using System.Threading;
 using Qualeria.Utilities;
 using Newtonsoft.Json;
-using Qualeria.Integration.Registers.Interfaces;
-using Qualeria.PriceBank.Contracts.Models;
 using Qualeria.Calculation.Common.Fast.DTOs;
 using Qualeria.Calculation.Common.Interfaces;
 

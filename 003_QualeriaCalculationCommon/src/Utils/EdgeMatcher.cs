@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Qualeria.Calculation.Common.Interfaces;
 using Qualeria.Utilities;
+using Qualeria.Calculation.Common.Menu;
 
 namespace Qualeria.Calculation.Common.Utils
 {
@@ -12,7 +13,12 @@ namespace Qualeria.Calculation.Common.Utils
         /// <summary>
         /// Метод возвращает отфильтрованные ребра
         /// </summary>
-        public ObservableEnumerable<ICalculationEdge> GetFilteredEdges(ICalculationItem item, ObservableEnumerable<ICalculationEdge> filteredEdges, CalculationItemFilter filter)
+        public ObservableEnumerable<ICalculationEdge> GetFilteredEdges(ICalculationItem item, ICalculationItemFilter filter)
+        {
+            return GetFilteredEdges(item, null, filter);
+        }
+
+        public ObservableEnumerable<ICalculationEdge> GetFilteredEdges(ICalculationItem item, ObservableEnumerable<ICalculationEdge> filteredEdges, ICalculationItemFilter filter)
         {
             // Если расчетного элемента нет, если нет вложенных связей (Элемент пустой) и если это вложенный ресурс то возвращаем пустой список
             if (item == null || item.CalculationSettings == null || item.ItemType == 'R')

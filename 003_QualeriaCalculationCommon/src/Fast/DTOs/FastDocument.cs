@@ -3,10 +3,11 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Qualeria.Calculation.Common.Interfaces;
 
 namespace Qualeria.Calculation.Common.Fast.DTOs
 {
-    public class FastDocument : DirtyNotifier
+    public class FastDocument : DirtyNotifier, IDocument
     {
         private Guid _currentDocumentVersionID;
 
@@ -132,6 +133,36 @@ namespace Qualeria.Calculation.Common.Fast.DTOs
         [JsonIgnore]
         public string BitmapImage { get { return string.Empty; } }
 
+        #region IDocument
+
+        Guid IDocument.CurrentversionID
+        {
+            get => CurrentDocumentVersionID;
+            set => CurrentDocumentVersionID = value;
+        }
+
+        string IDocument.Keywords
+        {
+            get => KeyWords;
+            set => KeyWords = value;
+        }
+
+        IEnumerable<IDocumentVersion> IDocument.DocumentVersions => DocumentVersions;
+
+        IEnumerable<IDocumentTag> IDocument.Tags => Tags;
+
+        void IDocument.SetDocumentVersions(IEnumerable<IDocumentVersion> versions)
+        {
+            DocumentVersions = versions.Select(FastLoadHelper.GetFastDocumentVersion).ToList();
+        }
+
+        void IDocument.SetDocumentTags(IEnumerable<IDocumentTag> tags)
+        {
+            Tags = tags.Select(t => new FastDocumentTag { ID = t.ID, Name = t.Name, Code = t.Code, Order = t.Order }).ToList();
+        }
+
+        #endregion
+
         public override bool Equals(object obj)
         {
             if (obj is FastDocument)
@@ -149,8 +180,10 @@ namespace Qualeria.Calculation.Common.Fast.DTOs
 
     }
 
-    public class FastDocumentTag
+    public class FastDocumentTag : IDocumentTag
     {
+        IDocument IDocumentTag.Document => null;
+
         public Guid ID { get; set; }
 
         public int? Order { get; set; }

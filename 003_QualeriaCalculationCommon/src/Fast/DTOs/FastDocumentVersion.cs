@@ -2,10 +2,11 @@ using Qualeria.Utilities;
 using Newtonsoft.Json;
 using System;
 using System.Threading;
+using Qualeria.Calculation.Common.Interfaces;
 
 namespace Qualeria.Calculation.Common.Fast.DTOs
 {
-    public class FastDocumentVersion : DirtyNotifier
+    public class FastDocumentVersion : DirtyNotifier, IDocumentVersion
     {
         private string _comment;
         private Lazy<byte[]> _bytes;
@@ -55,6 +56,16 @@ namespace Qualeria.Calculation.Common.Fast.DTOs
                 SendPropertyChanged(nameof(VersionDate));
             }
         }
+
+        Guid IDocumentVersion.ID
+        {
+            get => Id;
+            set => Id = value;
+        }
+
+        byte[] IDocumentVersion.Bytes => Bytes?.Value;
+
+        IDocument IDocumentVersion.Document => null;
 
         public override bool Equals(object obj)
         {

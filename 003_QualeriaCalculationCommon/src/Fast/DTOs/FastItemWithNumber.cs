@@ -1,12 +1,8 @@
 using Qualeria.Calculation.Common.Extensions;
 using Qualeria.Calculation.Common.Format;
 using Qualeria.Calculation.Common.Interfaces;
-using Qualeria.Calculation.Common.ReadModels;
-using Qualeria.Calculation.Common.Settings;
 using Qualeria.Calculation.Common.Utils;
-using Qualeria.PriceBank.Contracts.Connections;
 using Newtonsoft.Json;
-using Qualeria.Utilities.Extensions;
 using System;
 using System.ComponentModel;
 using System.Linq;

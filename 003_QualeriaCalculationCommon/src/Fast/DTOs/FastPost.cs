@@ -1,9 +1,6 @@
 using Qualeria.Calculation.Common.Extensions;
-using Qualeria.Calculation.Common.ReadModels;
 using Qualeria.Calculation.Common.Utils;
-using Qualeria.PriceBank.Contracts.Connections;
 using Newtonsoft.Json;
-using Qualeria.Utilities.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,18 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
-using Qualeria.Ecommerce.Common.Entities;
 using Newtonsoft.Json;
 using Qualeria.Calculation.Common.Interfaces;
 using Qualeria.Calculation.Common.Extensions;
-using Qualeria.Calculation.Common.Services;
-using Qualeria.PriceBank.Entitites;
-using Qualeria.Utilities.Extensions;
 using Qualeria.Utilities.Interfaces;
 
 namespace Qualeria.Calculation.Common.Fast.DTOs;
 
-public class FastResource : FastItem, IResource, IIdentifiable
+public class FastResource : FastItem, IResource, IIdentifiable, IHaveGwp, IHaveDimensions
 {
     private ResourceKind _kind;
     private string _code;

@@ -12,7 +12,7 @@ using Newtonsoft.Json;
 
 namespace Qualeria.Calculation.Common.Fast.DTOs;
 
-public class FastRoot : FastItem, ICalculationRoot
+public class FastRoot : FastItem, ICalculationRoot, IRoot
 {
     public FastRoot() :base('C')
     {
@@ -275,6 +275,37 @@ public class FastRoot : FastItem, ICalculationRoot
         this.RaisePropertyChanged(() => this.DB2);
         this.RaisePropertyChanged(() => this.DG2);
     }
+
+    #region IRoot
+
+    ICalculationItemFilter IRoot.Filter
+    {
+        get => CalculationSettings?.Filter;
+        set => CalculationSettings.Filter = value;
+    }
+
+    IEnumerable<ICalculationItemWithNumber> IRoot.Posts => GetPosts(this).Distinct();
+
+    private static IEnumerable<ICalculationItemWithNumber> GetPosts(ICalculationItem item)
+    {
+        if (item.IsPost())
+        {
+            return new[] { (ICalculationItemWithNumber)item };
+        }
+
+        return item.IsResource() ? Enumerable.Empty<ICalculationItemWithNumber>() : item.OutEdges.SelectMany(e => GetPosts(e.Target));
+    }
+
+    ICalculationEdge IRoot.AddElement(IElement element, double quantity)
+    {
+        throw new NotSupportedException("FastRoot does not support direct element mutation.");
+    }
+
+    IEnumerable<IResource> IRoot.ResourcesByKind(ResourceKind kind) => Resources.Where(r => r.Kind == kind);
+
+    void IRoot.Calculate(bool force) => Calculator.Calculate(this, this, CalculationSettings, true);
+
+    #endregion
 
   private IEnumerable<FastResource> GetResources(FastItem item, Func<FastEdge, bool> predicate)
     {
