@@ -190,7 +190,51 @@ namespace Qualeria.Calculation.Common
                     }
                 }
             }
+
+            if (result?.Root != null)
+            {
+                ConnectLoadedItems(result);
+            }
             return result;
+        }
+
+        /// <summary>
+        /// The file holds the tree as out-edges from the root. Gives each edge to its target's
+        /// in-edges and the items, edges and selected tags to the calculation, as a load from the
+        /// storage does.
+        /// </summary>
+        private static void ConnectLoadedItems(FastCalculation calculation)
+        {
+            var items = new Dictionary<Guid, FastItem>();
+            var edges = new List<FastEdge>();
+            var toVisit = new Stack<FastItem>();
+            toVisit.Push(calculation.Root);
+            calculation.Root.CalculationSettings ??= calculation.CalculationSettings;
+
+            while (toVisit.Count > 0)
+            {
+                foreach (FastEdge edge in toVisit.Pop().OutEdges)
+                {
+                    var target = (FastItem)edge.Target;
+                    edge.CalculationSettings ??= calculation.CalculationSettings;
+                    target.CalculationSettings ??= calculation.CalculationSettings;
+                    if (!target.InEdges.Contains(edge))
+                    {
+                        target.InEdges.Add(edge);
+                    }
+                    edges.Add(edge);
+                    edge.SelectedTags.ForEach(calculation.AddSelectedTag);
+
+                    if (items.TryAdd(target.ID, target))
+                    {
+                        target.SelectedTags.ToList().ForEach(calculation.AddSelectedTag);
+                        toVisit.Push(target);
+                    }
+                }
+            }
+
+            calculation.SetAllEdges(edges);
+            calculation.SetAllItems(items);
         }
 
         public IDictionary<Guid, List<FastDocument>> GetDocuments(FastCalculation calculation)
