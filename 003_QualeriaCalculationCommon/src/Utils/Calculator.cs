@@ -13,8 +13,8 @@
  * quantities; optional children are worked out but left out of the sums. The sales price is the
  * full cost with the edge's profit percentage added. Salary resources counted in hours give the
  * time consumption; the salary, subcontractor and the other (material) kinds split the full cost.
- * Calculate works out the items below the root edges that lead to the changed item, so the edges
- * above it follow as well.
+ * Calculate works out the items below the root edges that lead to the changed item (along first
+ * in-edges), so the edges above it follow as well.
  */
 using Qualeria.Calculation.Common.CalculationBuilder;
 using Qualeria.Calculation.Common.Extensions;
@@ -191,13 +191,30 @@ namespace Qualeria.Calculation.Common.Utils
             var result = new List<(ICalculationEdge, double)>();
             foreach (var inEdge in inEdges)
             {
-                var rootEdge = inEdge.GetMyRootEdge() ?? inEdge;
-                if (!result.Any(r => r.Item1 == rootEdge))
+                var topEdge = GetTopEdge(inEdge);
+                if (!result.Any(r => r.Item1 == topEdge))
                 {
-                    result.Add((rootEdge, rootEdge == inEdge ? GetMultiplier(inEdge.Source) : 1d));
+                    result.Add((topEdge, GetMultiplier(topEdge.Source)));
                 }
             }
             return result;
+        }
+
+        /// <summary>
+        /// The edge from the root (or from the topmost item) that leads down to the edge along first in-edges.
+        /// </summary>
+        private static ICalculationEdge GetTopEdge(ICalculationEdge edge)
+        {
+            for (int level = 0; level < 10 && edge.Source != null && !edge.Source.IsRoot(); level++)
+            {
+                var parentEdge = edge.Source.InEdges?.FirstOrDefault();
+                if (parentEdge == null)
+                {
+                    break;
+                }
+                edge = parentEdge;
+            }
+            return edge;
         }
 
         /// <summary>
