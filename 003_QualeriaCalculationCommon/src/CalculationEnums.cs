@@ -77,7 +77,8 @@ namespace Qualeria.Calculation.Common
     public enum CalculationType
     {
         BuildingBased = 0,
-        Post = 1
+        Post = 1,
+        Premises = 2
     }
 
     public enum CalculationSubType

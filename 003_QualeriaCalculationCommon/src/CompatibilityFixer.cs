@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Qualeria.Calculation.Common.Interfaces;
-using Qualeria.PriceBank.Contracts;
 using Qualeria.Calculation.Common.Menu;
 using Qualeria.Calculation.Common.Format;
 using Qualeria.Calculation.Common.Extensions;
@@ -71,7 +70,7 @@ namespace Qualeria.Calculation.Common
 
             if (calculation.NumberFormat == null)
                 CalcEngine.SetNumberFormat(calculation, calculation.SubType);
-            else if (calculation.Type == CalcType.Premises)
+            else if (calculation.Type == CalculationType.Premises)
             {
                 if (calculation.NumberFormat != null)
                 {
@@ -89,7 +88,7 @@ namespace Qualeria.Calculation.Common
                 calculation.NumberFormat = this.Calculation.NumberFormat;
             }
 
-            if (calculation.Type == CalcType.Premises)
+            if (calculation.Type == CalculationType.Premises)
             {
                 foreach (ICalculationItemWithNumber post in CalcEngine.ActiveCalculation.Items.Where(c => c.CalculationId == calculation.ID && c.ItemType == 'P' && ((IHaveCode)c).CodeType == null))
                 {
@@ -138,7 +137,7 @@ namespace Qualeria.Calculation.Common
         {
             NumberFormat format = calculation.NumberFormat;
 
-            if (calculation.Type == CalcType.Premises)
+            if (calculation.Type == CalculationType.Premises)
             {
                 if (format.Parts.Count == 5)
                 {
@@ -175,7 +174,7 @@ namespace Qualeria.Calculation.Common
                     containsInvalidParts = false;
                     counter = 0;
 
-                    if (item is IPost || item is ICalculationItemDescription)
+                    if (item is IPost || item is IDescription)
                     {
                         foreach (NumberFormatPart part in calculation.NumberFormat.Parts)
                         {
@@ -258,7 +257,7 @@ namespace Qualeria.Calculation.Common
         // Assign floor part if floor value is assigned but no floor part assigned
         public void RunVersion42Fixes(ICalculation calculation)
         {
-            if (calculation.Type == CalcType.Premises)
+            if (calculation.Type == CalculationType.Premises)
             {
                 NumberFormat format = calculation.NumberFormat;
 
@@ -305,7 +304,7 @@ namespace Qualeria.Calculation.Common
 
         public void RunVersion54Fixes(ICalculation calculation)
         {
-            if (calculation.Type == CalcType.Premises)
+            if (calculation.Type == CalculationType.Premises)
             {
                 // Legacy single floor format: 01.11.006
                 // Revert to properly set floor/element to keep format compatible with previous version
@@ -372,6 +371,30 @@ namespace Qualeria.Calculation.Common
         {
         }
 
+        // Give posts sharing a number below the same parent the next free series number
+        public void RunVersion127Fixes(ICalculation calculation)
+        {
+            if (calculation.IsNS3459Quotation || calculation.Root == null)
+                return;
+
+            IEnumerable<ICalculationItem> parents = new ICalculationItem[] { calculation.Root }.Concat(calculation.Items.Where(i => i.ItemType == 'E' || i.ItemType == 'G'));
+
+            foreach (ICalculationItem parent in parents)
+            {
+                HashSet<string> numbers = new HashSet<string>();
+
+                foreach (IPost post in parent.OutEdges.Select(e => e.Target).OfType<IPost>().Where(p => p.NumberDetails != null).OrderBy(p => p.Number, new PostNumberComparer()).ToList())
+                {
+                    if (numbers.Add(post.NumberDetails.ToString(calculation.NumberFormat)) || post.TenderPosts.Any(t => t.IsSent))
+                        continue;
+
+                    NumberTool.SetNumberSeriesPartForPost(calculation, calculation.NumberFormat, post, post.Level1Number, post.Level2Number, post.Level3Number, post.GetPostNumberPartValue(NumberFormatType.Element, false, false), parent.OutEdges.Select(e => e.Target), false, true);
+                    numbers.Add(post.NumberDetails.ToString(calculation.NumberFormat));
+                    post.NumberDetailsStorage = post.NumberDetails.Save();
+                }
+            }
+        }
+
         // Revert to post number part from legacy part if it's not set (696)
         private static void SetPostNumberPartFromLegacyPart(ICalculation calculation, IPost post, NumberFormatType partType)
         {
@@ -385,7 +408,7 @@ namespace Qualeria.Calculation.Common
 
                     if (!string.IsNullOrEmpty(value) && value != CompatibilityFixer.INVALID_POSTNUMBER_PART && value != "0")
                     {
-                        post.SetPostNumberPart(partType, value, calculation.NumberFormat, null);
+                        post.SetPostNumberPart(partType, value, calculation.NumberFormat);
 					}
                 }
             }

@@ -30,6 +30,10 @@ namespace Qualeria.Calculation.Common
 
         IEnumerable<KeyValuePair<string, string>> GetAllBuildingParts2(bool addAllBuildingPartItem, bool includeLevel3);
 
+        IDictionary<string, CodeNameItem> GetAllBuildingParts(bool addAllBuildingPartItem, bool includeLevel3);
+
+        IDictionary<string, CodeNameItem> GetBuildingPartsBySetting(bool addAllBuildingPartItem = false);
+
         ICalculation GetCalculation(Guid id);
 
         ICalculationItem GetCalculationItem(Guid id);

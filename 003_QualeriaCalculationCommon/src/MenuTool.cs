@@ -69,7 +69,7 @@ namespace Qualeria.Calculation.Common
                         ReCreateMenu(calculation, menuRoot, CalcEngine.Processes, CalcEngine.SubProcesses, null, selectCalculationItem);
                     else
                     {
-                        var level1Items = menuRoot?.Items ?? new MenuItem[] { };
+                        var level1Items = (IEnumerable<MenuItem>)menuRoot?.Items ?? new MenuItem[] { };
                         var level1List = GetKeyValuePair(level1Items);
                         ReCreateMenu(calculation, menuRoot, level1List, CalcEngine.SubProcesses, null, selectCalculationItem);
                     }
@@ -189,7 +189,7 @@ namespace Qualeria.Calculation.Common
                 GetNameAndNumber(calculation, level1Items, calculationItem, menuRoot.Level1, ref number, ref name, true);
                 if (number == null || number == INVALID_POSTNUMBER_PART)
                     continue;
-                if (calculationItem is ICalculationItemDescription && string.IsNullOrEmpty(number))
+                if (calculationItem is IDescription && string.IsNullOrEmpty(number))
                 {
                     continue;
                 }
@@ -262,7 +262,7 @@ namespace Qualeria.Calculation.Common
                                 if (menuItem2 == null)
                                 {
                                     // hardcoding to hide elements when grunnmur is selected
-                                    if (calculationItem is ICalculationItemDescription && string.IsNullOrEmpty(number) || 
+                                    if (calculationItem is IDescription && string.IsNullOrEmpty(number) || 
                                         number == "-1" && menuRoot.Level2 != ZenvoriaMenuItemTypes.Floor || name == "Ukjent navn")
                                     {
                                             continue;

@@ -9,10 +9,6 @@ using Qualeria.Calculation.Common.Contact.Interfaces;
 using Qualeria.Calculation.Common.Fast.DTOs;
 using Qualeria.Calculation.Common.Tags;
 using Qualeria.Calculation.Common.Wrappers;
-using Qualeria.Ecommerce.Interfaces;
-using Qualeria.Pricebank;
-using Qualeria.Pricebank.Contracts;
-using Qualeria.Utilities.ChangePropagation;
 using Qualeria.Utilities.Interfaces;
 using ICRUD = Qualeria.Utilities.Interfaces.ICRUD;
 

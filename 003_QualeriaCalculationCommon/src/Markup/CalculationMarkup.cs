@@ -35,6 +35,9 @@ namespace Qualeria.Calculation.Common.Markup
       }
       MarkupItem pricemarkup = new MarkupItem(chapterKey);
       pricemarkup.Price = price;
+      foreach (var markup in markups)
+        pricemarkup.AddMarkup(markup);
+      ChapterMarkups.Add(chapterKey, pricemarkup);
     }
 
     public MarkupItem GetMarkupItem(string accountPlanLevelNr)

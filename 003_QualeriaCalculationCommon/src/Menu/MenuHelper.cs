@@ -159,7 +159,7 @@ namespace Qualeria.Calculation.Common.Menu
 
         #region handle building parts
 
-        public static List<MenuItem> AddBuildingParts(CalculationEngine calcEngine, MenuRoot menuRoot, MenuItem parent, string buildingPartNumber, bool selectSingle = false)
+        public static List<MenuItem> AddBuildingParts(ICalculationEngine calcEngine, MenuRoot menuRoot, MenuItem parent, string buildingPartNumber, bool selectSingle = false)
         {
             List<MenuItem> addedBuildingParts = new List<MenuItem>();
             IDictionary<string, CodeNameItem> allBuildingParts = calcEngine.GetAllBuildingParts(false, true);
@@ -173,7 +173,7 @@ namespace Qualeria.Calculation.Common.Menu
             return addedBuildingParts;
         }
 
-        public static List<MenuItem> GetBuildingPartList(CalculationEngine calcEngine)
+        public static List<MenuItem> GetBuildingPartList(ICalculationEngine calcEngine)
         {
             List<MenuItem> bpMenuItemList = new List<MenuItem>();
             var allBuildingParts = calcEngine.GetBuildingPartsBySetting(false);
@@ -227,12 +227,12 @@ namespace Qualeria.Calculation.Common.Menu
 
         #region create menus
 
-        public static void CreateMenuItemsForEdges(FastCalculation calculation, CalculationEngine engine, IEnumerable<ILookupValue> chapters, IEnumerable<ICalculationEdge> newEdges)
+        public static void CreateMenuItemsForEdges(FastCalculation calculation, ICalculationEngine engine, IEnumerable<ILookupValue> chapters, IEnumerable<ICalculationEdge> newEdges)
         {
             CreateMenuItemsForEdges(calculation, engine, chapters, calculation.CalculationSettings.MenuRoot, newEdges);
         }
 
-        public static void CreateMenuItemsForEdges(FastCalculation calculation, CalculationEngine engine, IEnumerable<ILookupValue> chapters, MenuRoot menuRoot, IEnumerable<ICalculationEdge> newEdges)
+        public static void CreateMenuItemsForEdges(FastCalculation calculation, ICalculationEngine engine, IEnumerable<ILookupValue> chapters, MenuRoot menuRoot, IEnumerable<ICalculationEdge> newEdges)
         {
             if (newEdges == null)
             {
@@ -250,7 +250,7 @@ namespace Qualeria.Calculation.Common.Menu
             }
         }
 
-        public static void CreateMenuItemsForEdge(FastCalculation calculation, CalculationEngine engine, IEnumerable<ILookupValue> chapters, MenuRoot menuRoot, ICalculationEdge edge)
+        public static void CreateMenuItemsForEdge(FastCalculation calculation, ICalculationEngine engine, IEnumerable<ILookupValue> chapters, MenuRoot menuRoot, ICalculationEdge edge)
         {
             if (!(edge?.Target is ICalculationItemWithNumber cin))
             {
@@ -262,7 +262,7 @@ namespace Qualeria.Calculation.Common.Menu
             CreateMenuItemsForGivenNumbers(calculation, engine, chapters, menuRoot, ref level1Number, ref level2Number, ref level3Number);
         }
 
-        public static bool CreateMenuItemsForGivenNumbers(FastCalculation calculation, CalculationEngine engine, IEnumerable<ILookupValue> chapters, MenuRoot menuRoot, ref string level1Number, ref string level2Number, ref string level3Number, bool selectNode = false, bool requireLevel2Number = true)
+        public static bool CreateMenuItemsForGivenNumbers(FastCalculation calculation, ICalculationEngine engine, IEnumerable<ILookupValue> chapters, MenuRoot menuRoot, ref string level1Number, ref string level2Number, ref string level3Number, bool selectNode = false, bool requireLevel2Number = true)
         {
             MenuItem menuLevel1 = null;
             MenuItem menuLevel2 = null;
@@ -383,7 +383,7 @@ namespace Qualeria.Calculation.Common.Menu
             return (menuLevel1 != null);
         }
 
-        private static MenuItem CreateLevelXMenuItem(FastCalculation calculation, CalculationEngine engine, IEnumerable<ILookupValue> chapters, MenuRoot menuRoot, string number, ZenvoriaMenuItemTypes typeToAdd, string typeNameToAdd, MenuItem parent, bool requireLevelXNumber = false)
+        private static MenuItem CreateLevelXMenuItem(FastCalculation calculation, ICalculationEngine engine, IEnumerable<ILookupValue> chapters, MenuRoot menuRoot, string number, ZenvoriaMenuItemTypes typeToAdd, string typeNameToAdd, MenuItem parent, bool requireLevelXNumber = false)
         {
             bool parsed = int.TryParse(number, out int x);
             if (requireLevelXNumber)
@@ -420,7 +420,7 @@ namespace Qualeria.Calculation.Common.Menu
             }
         }
 
-        private static MenuItem CreateLevel1MenuItem(FastCalculation calculation, CalculationEngine engine, IEnumerable<ILookupValue> chapters, MenuRoot menuRoot, string level1Number)
+        private static MenuItem CreateLevel1MenuItem(FastCalculation calculation, ICalculationEngine engine, IEnumerable<ILookupValue> chapters, MenuRoot menuRoot, string level1Number)
         {
             if (menuRoot.Level1 == ZenvoriaMenuItemTypes.Chapter)
             {

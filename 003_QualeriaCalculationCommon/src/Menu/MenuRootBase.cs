@@ -129,7 +129,7 @@ namespace Qualeria.Calculation.Common.Menu
             set { _level3Name = value; }
         }
 
-        public string GetMenuItemTypeName(ZenvoriaMenuItemTypes zenvoriaMenuItemType, int level)
+        public string GetMenuItemTypeName(ZenvoriaMenuItemTypes zenvoriaMenuItemType, int level = 0)
         {
             switch (zenvoriaMenuItemType)
             {

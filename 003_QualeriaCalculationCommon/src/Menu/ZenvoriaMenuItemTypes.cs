@@ -12,6 +12,16 @@ public enum ZenvoriaMenuItemTypes
     [Description("Ikke tildelt")]
     IsUnassigned = 0,
 
+    /// <summary>
+    /// No menu level: the same value as IsUnassigned
+    /// </summary>
+    None = IsUnassigned,
+
+    /// <summary>
+    /// The menu item of the unassigned edges: the same value as IsUnassigned
+    /// </summary>
+    Unassigned = IsUnassigned,
+
     [Description("Bygningsdel")]
     BuildingPart = 1,
 

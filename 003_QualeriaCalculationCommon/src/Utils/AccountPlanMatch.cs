@@ -6,6 +6,7 @@
  * top of the shallower ones.
  */
 using Qualeria.Calculation.Common.Interfaces;
+using Qualeria.Calculation.Common.Menu;
 using Qualeria.Utilities;
 using System;
 
@@ -114,5 +115,17 @@ namespace Qualeria.Calculation.Common.Utils
                 return Level2Match(l1Type, l2Type, l1Number, l2Number, ca);
             }
         };
+
+        /// <summary>
+        /// Matches an edge against a menu item at its own level, with its parents' types and numbers above it.
+        /// </summary>
+        public static bool LevelMatch(MenuItem item, ICalculationEdge edge)
+        {
+            if (item.Parent == null)
+                return Level1Match(item.Type, item.Number, edge);
+            if (item.Parent.Parent == null)
+                return Level2Match(item.Parent.Type, item.Type, item.Parent.Number, item.Number, edge);
+            return Level3Match(item.Parent.Parent.Type, item.Parent.Type, item.Type, item.Parent.Parent.Number, item.Parent.Number, item.Number, edge);
+        }
     }
 }

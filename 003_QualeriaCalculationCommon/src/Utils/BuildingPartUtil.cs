@@ -6,7 +6,7 @@
  * parts; callers who don't want it get a copy with that key removed, so the cached lists always
  * keep it.
  */
-using Qualeria.Calculation.Common.Enums;
+using Qualeria.Calculation.Common.LookupValue;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +17,11 @@ namespace Qualeria.Calculation.Common.Utils
 {
     public class BuildingPartUtil
     {
+        /// <summary>
+        /// The id of the Chapter lookup values, as lower-case text: the form a Guid column has in a query's text comparison.
+        /// </summary>
+        public static readonly string ChapterLookupId = LookupValueTypeBase.Chapter.ToString();
+
         // Maintains a persistent list of building parts in-memory.
         private static Dictionary<string, CodeNameItem> extendedList = null;
         /// <summary>

@@ -2,7 +2,8 @@ using System;
 using System.Linq;
 using Qualeria.Calculation.Common.Extensions;
 using Qualeria.Calculation.Common.Interfaces;
-using Qualeria.Calculation.Common.Models;
+using Qualeria.Calculation.Common.Format;
+using Qualeria.Calculation.Common.Menu;
 using Qualeria.Utilities;
 
 namespace Qualeria.Calculation.Common.Utils
@@ -42,7 +43,7 @@ namespace Qualeria.Calculation.Common.Utils
 
         public static string GetPostNumberPartValue(IHaveNumber item, ZenvoriaMenuItemTypes type, bool trimZeros = false, bool ignoreIfTemplate = false)
         {
-            if (type == ZenvoriaMenuItemTypes.noce)
+            if (type == ZenvoriaMenuItemTypes.None)
                 return null;
             NumberFormatType typ = type.ConvertToNumberFormatType();
             return GetPostNumberPartValue(item, typ, trimZeros, ignoreIfTemplate);
@@ -122,6 +123,126 @@ namespace Qualeria.Calculation.Common.Utils
             {
                 return part.Code;
             }
+        }
+
+        /// <summary>
+        /// Gives the number part of the given menu type of a calculation item, or INVALID_POSTNUMBER_PART when the item has no number
+        /// </summary>
+        public static string GetPostNumberPartValueFromCalcItem(ICalculationItem item, ZenvoriaMenuItemTypes type)
+        {
+            if (item is IHaveNumber numberItem)
+                return GetPostNumberPartValue(numberItem, type);
+            return INVALID_POSTNUMBER_PART;
+        }
+
+        /// <summary>
+        /// Sets one part of the number details: an existing part gets the new code, a missing part is added when the format has its type.
+        /// The parts get the positions of the format. Returns the number formatted by the format.
+        /// </summary>
+        public static string SetPostNumberPart(IHaveNumber item, NumberFormatType type, string value, NumberFormat format)
+        {
+            if (item.NumberDetails == null)
+                item.NumberDetails = new NumberDetails();
+
+            NumberPart part = item.NumberDetails.Parts.FirstOrDefault(p => p.Type == type);
+            if (part != null)
+                part.Code = value;
+            else if (format.Parts.Any(p => p.Type == type))
+                item.NumberDetails.Parts.Add(new NumberPart() { Type = type, Code = value });
+
+            foreach (NumberPart p in item.NumberDetails.Parts)
+            {
+                int index = format.Parts.FindIndex(f => f.Type == p.Type);
+                if (index >= 0)
+                    p.Index = index;
+            }
+            return item.NumberDetails.ToString(format);
+        }
+
+        /// <summary>
+        /// Gives a post its level parts, its element part (the series of the element it belongs to, "0" when none) and the next free
+        /// series number among its siblings with the same number before the series part.
+        /// </summary>
+        public static string SetNumberSeriesPartForPost(ICalculation calculation, NumberFormat format, ICalculationItemWithNumber item, string level1Number, string level2Number, string level3Number, string series, IEnumerable<ICalculationItem> siblings, bool useExistingCounter, bool setNumber)
+        {
+            if (calculation.MenuRoot != null)
+            {
+                SetLevelPart(item, calculation.MenuRoot.Level1, level1Number, format);
+                SetLevelPart(item, calculation.MenuRoot.Level2, level2Number, format);
+                SetLevelPart(item, calculation.MenuRoot.Level3, level3Number, format);
+            }
+            if (!string.IsNullOrEmpty(series) && series != INVALID_POSTNUMBER_PART)
+                SetPostNumberPart(item, NumberFormatType.Element, series, format);
+
+            int counter;
+            NumberPart seriesPart = GetPostNumberPart(item, NumberFormatType.Series);
+            if (!useExistingCounter || seriesPart?.CodeInt == null || seriesPart.CodeInt <= 0)
+            {
+                // The parts before the series part make the prefix the series counts within
+                var prefixTypes = format.Parts.TakeWhile(p => p.Type != NumberFormatType.Series).Select(p => p.Type).ToList();
+                var numbers = (siblings ?? Enumerable.Empty<ICalculationItem>())
+                    .OfType<IHaveNumber>()
+                    .Where(s => s != item && s.NumberDetails != null && prefixTypes.All(t => GetPostNumberPartValue(s, t, true) == GetPostNumberPartValue(item, t, true)))
+                    .Select(s => GetPostNumberPart(s, NumberFormatType.Series)?.CodeInt ?? 0);
+                counter = numbers.Any() ? numbers.Max() + 1 : 1;
+                SetPostNumberPart(item, NumberFormatType.Series, counter.ToString(), format);
+            }
+            else
+            {
+                counter = seriesPart.CodeInt.Value;
+            }
+            item.Counter = counter;
+
+            string number = item.NumberDetails.ToString(format);
+            if (setNumber)
+                item.Number = number;
+            return number;
+        }
+
+        /// <summary>
+        /// Numbers a post outside an element: its chapter, its menu level parts and its series among the siblings
+        /// </summary>
+        public static string SetPostNumber(ICalculation calculation, string chapterCode, string level1Number, string level2Number, string level3Number, string series, IPost post, IEnumerable<ICalculationItem> siblings, bool useExistingCounter, bool setNumber)
+        {
+            if (!string.IsNullOrEmpty(chapterCode))
+                SetPostNumberPart(post, NumberFormatType.Chapter, chapterCode, calculation.NumberFormat);
+            return SetNumberSeriesPartForPost(calculation, calculation.NumberFormat, post, level1Number, level2Number, level3Number, series, siblings, useExistingCounter, setNumber);
+        }
+
+        /// <summary>
+        /// Numbers a post inside an element: it takes the element's level parts, the element's series as its element part and the next
+        /// series among the element's posts
+        /// </summary>
+        public static void SetPostInElementNumber(IRoot root, ICalculationItemWithNumber parent, IPost post, string chapterCode, bool setNumber)
+        {
+            ICalculation calculation = root.Calculation;
+            foreach (NumberPart part in parent.NumberDetails?.Parts ?? Enumerable.Empty<NumberPart>())
+            {
+                if (part.Type != NumberFormatType.Series)
+                    SetPostNumberPart(post, part.Type, part.Code, calculation.NumberFormat);
+            }
+            if (!string.IsNullOrEmpty(chapterCode))
+                SetPostNumberPart(post, NumberFormatType.Chapter, chapterCode, calculation.NumberFormat);
+            SetNumberSeriesPartForPost(calculation, calculation.NumberFormat, post, parent.Level1Number, parent.Level2Number, parent.Level3Number, GetPostNumberPartValue(parent, NumberFormatType.Series), parent.OutEdges.Select(e => e.Target), false, setNumber);
+        }
+
+        /// <summary>
+        /// Numbers an item from its level numbers and place: posts by the calculation's number format, elements by the element format
+        /// </summary>
+        public static void SetNumber(ICalculation calculation, IRoot root, NumberFormat format, ICalculationItemWithNumber parent, ICalculationItemWithNumber item, string level1Number, string level2Number, string placeNumber)
+        {
+            if (!string.IsNullOrEmpty(placeNumber))
+                SetPostNumberPart(item, NumberFormatType.Place, placeNumber, format);
+            IEnumerable<ICalculationItem> siblings = ((ICalculationItem)parent ?? root).OutEdges.Select(e => e.Target);
+            string series = parent != null ? GetPostNumberPartValue(parent, NumberFormatType.Series) : "0";
+            SetNumberSeriesPartForPost(calculation, format, item, level1Number, level2Number, null, series, siblings, false, true);
+        }
+
+        private static void SetLevelPart(IHaveNumber item, ZenvoriaMenuItemTypes levelType, string value, NumberFormat format)
+        {
+            if (levelType == ZenvoriaMenuItemTypes.None || string.IsNullOrEmpty(value) || value == INVALID_POSTNUMBER_PART)
+                return;
+            SetPostNumberPart(item, levelType.ConvertToNumberFormatType(), value, format);
         }
 
         #endregion Postnummer
