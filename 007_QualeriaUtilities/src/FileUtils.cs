@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+
+namespace Qualeria.Utilities
+{
+    public static class FileUtils
+    {
+        /// <summary>
+        /// The folder for temporary and cache files.
+        /// </summary>
+        public static string GetTemporaryFolder()
+        {
+            return Path.GetTempPath();
+        }
+
+        public static void LogError( Exception exception, string application = null )
+        {
+            LogError( exception?.ToString(), application );
+        }
+
+        /// <summary>
+        /// Appends the message with a time stamp to Error.log in the application's folder under the
+        /// temporary folder. Logging never throws: it is called from catch blocks.
+        /// </summary>
+        public static void LogError( string message, string application = null )
+        {
+            try
+            {
+                var folder = Path.Combine( GetTemporaryFolder(), string.IsNullOrEmpty( application ) ? "Qualeria" : application );
+                Directory.CreateDirectory( folder );
+                File.AppendAllText( Path.Combine( folder, "Error.log" ), $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} {message}{Environment.NewLine}" );
+            }
+            catch ( Exception )
+            {
+            }
+        }
+    }
+}

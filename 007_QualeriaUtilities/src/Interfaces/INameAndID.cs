@@ -1,0 +1,7 @@
+namespace Qualeria.Utilities.Interfaces
+{
+    public interface INameAndID
+    {
+        string Name { get; }
+    }
+}
