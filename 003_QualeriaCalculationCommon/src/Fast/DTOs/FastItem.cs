@@ -665,7 +665,7 @@ public abstract class FastItem : DirtyNotifier, ICalculationItem
     public ICalculation Calculation { get; set; }
 
     [JsonIgnore]
-    public IEnumerable<ITenderPost> TenderPosts { get; }
+    public IEnumerable<ITenderPost> TenderPosts { get; } = Enumerable.Empty<ITenderPost>();
 
     [JsonIgnore]
     public int? Floor { get; set; }
