@@ -1,5 +1,7 @@
 using System;
+using Qualeria.Calculation.Common.Format;
 using Qualeria.Calculation.Common.Interfaces;
+using Qualeria.Calculation.Common.Menu;
 using Qualeria.Calculation.Common.Utils;
 using Qualeria.Utilities;
 using Newtonsoft.Json;
@@ -100,7 +102,7 @@ namespace Qualeria.Calculation.Common.Dtos
         public double TimeTariffAdditionSum { get; set; }
 
         /// <include file='CalculationDtoSettings.doc.xml' path='doc/members/member[@name="P:Qualeria.OfferV2.DataTransferObjects.CalculationDtoSettings.UseNewTimeTariff"]/*' />
-        public bool UseNewTimeTariff { get; }
+        public bool UseNewTimeTariff { get; set; }
 
         /// <include file='CalculationDtoSettings.doc.xml' path='doc/members/member[@name="P:Qualeria.OfferV2.DataTransferObjects.CalculationDtoSettings.UseTimeTariff"]/*' />
         public bool UseTimeTariff { get; set; }
@@ -157,5 +159,75 @@ namespace Qualeria.Calculation.Common.Dtos
         public CalculationSettings()
         {
         }
+
+        ICalculationItemFilter ICalculationSettings.Filter
+        {
+            get => Filter;
+            set => Filter = value as CalculationItemFilter;
+        }
+
+        int? ICalculationSettings.PriceDecimalPrecision
+        {
+            get => PriceDecimalPrecision;
+            set => PriceDecimalPrecision = value ?? 0;
+        }
+
+        int? ICalculationSettings.QuantityDecimalPrecision
+        {
+            get => QuantityDecimalPrecision;
+            set => QuantityDecimalPrecision = value ?? 0;
+        }
+
+        public double SalaryPieceWork { get; set; }
+
+        public string SalaryCalculatorSettingsData { get; set; }
+
+        public SalaryCalculatorSettings SalaryCalculatorSettings { get; set; }
+
+        public double ReferenceServiceLife { get; set; }
+
+        public bool? UseIndexAdjustments { get; set; }
+
+        public string NS3459ProjectId { get; set; }
+
+        public string NS3459Currency { get; set; }
+
+        public string NS3459ProjectName { get; set; }
+
+        public int? NetFloorArea { get; set; }
+
+        public int? NetFloorHeatedArea { get; set; }
+
+        public bool? UsePlumberTariff { get; set; }
+
+        public double? PlumberTariffPercent { get; set; }
+
+        public string PlumberTariffData { get; set; }
+
+        public bool? UseElectroTariff { get; set; }
+
+        public double? ElectroTariffPercent { get; set; }
+
+        public string ElectroTariffData { get; set; }
+
+        public string EnvironmentalSettingsData { get; set; }
+
+        public string TimeAdittionTableData { get; set; }
+
+        public double TimeTariffAdditionShortLivedPieceWork { get; set; }
+
+        public double TimeTariffAdditionMissingSerialEffect { get; set; }
+
+        public double TimeTariffAdditionMissingRecurrence { get; set; }
+
+        public double TimeTariffAdditionMissingStandardProduct { get; set; }
+
+        public double TimeTariffAdditionTransportLargeMaterials { get; set; }
+
+        public double TimeTariffAdditionNonTariffWork { get; set; }
+
+        public GeographicLocation GeographicLocation { get; set; }
+
+        public double? TimeTariffFactorTimber { get; set; }
     }
 }

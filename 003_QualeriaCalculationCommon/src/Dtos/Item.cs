@@ -1,9 +1,10 @@
+using Qualeria.Calculation.Common.Comparers;
 using Qualeria.Calculation.Common.Extensions;
+using Qualeria.Calculation.Common.Format;
 using Qualeria.Calculation.Common.Interfaces;
+using Qualeria.Calculation.Common.Menu;
 using Qualeria.Calculation.Common.Utils;
-using Qualeria.Integration.Registers.Common.Extensions;
 using Qualeria.Utilities;
-using Qualeria.Utilities.Extensions;
 using Qualeria.Utilities.Interfaces;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -13,6 +14,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Xml.Linq;
 
 namespace Qualeria.Calculation.Common.Dtos
 {
@@ -567,7 +569,7 @@ namespace Qualeria.Calculation.Common.Dtos
             {
                 if (_filteredEdges == null)
                 {
-                    GetFilteredEdges(CalculationSettings.Filter);
+                    GetFilteredEdges(CalculationSettings.Filter as CalculationItemFilter);
                 }
                 return _filteredEdges;
             }
@@ -705,6 +707,86 @@ namespace Qualeria.Calculation.Common.Dtos
         }
 
         #endregion Overrides
+
+        #region ICalculationItem
+
+        private ItemSubType _itemSubType;
+
+        ItemSubType ICalculationItem.ItemSubType
+        {
+            get => _itemSubType;
+            set => _itemSubType = value;
+        }
+
+        public string DescriptionHtml { get; set; }
+
+        public string UserDescriptionHtml { get; set; }
+
+        public bool IsExpired { get; set; }
+
+        [JsonIgnore]
+        public bool IsCalculationItemDescription => ItemType == 'D';
+
+        [JsonIgnore]
+        public bool IsCalculationGroup => ItemType == 'G';
+
+        [JsonIgnore]
+        public ICalculation Calculation { get; set; }
+
+        [JsonIgnore]
+        public IEnumerable<ICalculationItem> Items { get; }
+
+        [JsonIgnore]
+        public IEnumerable<ITenderPost> TenderPosts { get; }
+
+        public int? Floor { get; set; }
+
+        public int? Counter { get; set; }
+
+        public XElement NumberDetailsStorage { get; set; }
+
+        public IBuildingType BuildingType { get; set; }
+
+        public OriginType OriginType { get; set; }
+
+        public string BuildingPartNumberForTemplates { get; set; }
+
+        public string TradeNrForTemplates { get; set; }
+
+        [JsonIgnore]
+        public bool IsCarpenter { get; }
+
+        public int AreaCalculationType { get; set; }
+
+        [JsonIgnore]
+        IEnumerable<ICalculationEdge> IHaveOutEdges.OrderedOutEdges => ((IHaveOutEdges)this).OutEdges;
+
+        IEnumerable<ISelectedTag> IHaveTags.SelectedTags => SelectedTags;
+
+        void ICalculationItem.AddOutEdge(ICalculationEdge edge, bool triggerEvent) => AddOutEdge((Edge)edge, triggerEvent);
+
+        public string GetPostNumberPartValue(ZenvoriaMenuItemTypes type, bool trimZeros = false, bool ignoreIfTemplate = false)
+        {
+            return this is IHaveNumber hn ? NumberTool.GetPostNumberPartValue(hn, type, trimZeros, ignoreIfTemplate) : null;
+        }
+
+        public string GetPostNumberPartValue(NumberFormatType type, bool trimZeros = false, bool ignoreIfTemplate = false)
+        {
+            return this is IHaveNumber hn ? NumberTool.GetPostNumberPartValue(hn, type, trimZeros, ignoreIfTemplate) : null;
+        }
+
+        public NumberPart GetPostNumberPart(NumberFormatType type)
+        {
+            return this is IHaveNumber hn ? NumberTool.GetPostNumberPart(hn, type) : null;
+        }
+
+        public NumberPart GetPostNumberPart(ZenvoriaMenuItemTypes type, out int index)
+        {
+            index = -1;
+            return this is IHaveNumber hn ? NumberTool.GetPostNumberPart(hn, type, out index) : null;
+        }
+
+        #endregion ICalculationItem
 
         #region IDisposable
 

@@ -1,12 +1,11 @@
+using Qualeria.Calculation.Common.Format;
 using Qualeria.Calculation.Common.Interfaces;
 using Qualeria.Calculation.Common.Utils;
-using Qualeria.Utilities.Validation;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
-using CalculationItemType = Qualeria.Calculation.Common.Interfaces.CalculationItemType;
 
 namespace Qualeria.Calculation.Common.Dtos
 {

@@ -78,6 +78,10 @@ namespace Qualeria.Calculation.Common.Dtos
 
         public Guid ID { get => Id; }
         public Guid DocumentID => Document?.ID ?? Guid.Empty;
+
+        IDocument INobbDoc.Document => Document;
+
+        void INobbDoc.SetDocumentEntity(IDocument document) => Document = document as Document;
     }
 
     public class NobbLink : DirtyNotifier, INobbLink
@@ -109,5 +113,7 @@ namespace Qualeria.Calculation.Common.Dtos
 
         public NobbDoc NobbDoc { get; set; }
         INobbDoc INobbLink.NobbDoc => NobbDoc;
+
+        void INobbLink.SetNobbDocEntity(INobbDoc nobbDoc) => NobbDoc = nobbDoc as NobbDoc;
     }
 }

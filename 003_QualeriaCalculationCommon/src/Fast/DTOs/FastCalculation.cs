@@ -21,6 +21,7 @@ using Qualeria.Calculation.Common.Format;
 using Qualeria.Calculation.Common.Interfaces;
 using Qualeria.Calculation.Common.Menu;
 using Qualeria.Calculation.Common.Tags;
+using TagAndObjectId = Qualeria.Calculation.Common.Tags.TagAndObjectId;
 using Qualeria.Calculation.Common.Utils;
 using Qualeria.Utilities;
 using Qualeria.Utilities.Interfaces;

@@ -3,6 +3,7 @@ namespace Qualeria.Calculation.Common.Utils.Tags
     public enum FilterAction
     {
         Intersection,
-        Union
+        Union,
+        Include
     }
 }

@@ -107,7 +107,7 @@ namespace Qualeria.Calculation.Common.Utils.Tags
             IEnumerable<Guid> postIds = tags.Edges.Select(e => e.SourceID);
             foreach (var tag in _calculation.AllSelectedTags.Where(a => postIds.Contains(a.ObjectId)))
             {
-                if (item.PostTags.All(t => t.Id != tag.AssignedTagId))
+                if (item.PostTags.All(t => t.Id != tag.Tag.Id))
                 {
                     ((List<Tag>)item.PostTags)?.Add(tag.Tag);
                 }
