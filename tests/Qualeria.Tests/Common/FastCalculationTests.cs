@@ -5,6 +5,7 @@ using Qualeria.Calculation.Common.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Xunit;
 
@@ -91,6 +92,35 @@ namespace Qualeria.Tests.Common
                 Assert.Same(loaded.CalculationSettings, timber.CalculationSettings);
                 Assert.Equal("[1.1].Quantity*2", loaded.GetItem(_floor.ID).InEdges.Single().QuantityString);
                 Assert.Equal(_calc.Root.FullCost, loaded.Root.FullCost, 6);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void Load_ReadsFilesWithTheLegacyTypeNames()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".calc");
+            var repository = new CalculationRepository(null);
+            try
+            {
+                repository.Save(_calc, file);
+                string json;
+                using (var reader = new StreamReader(new GZipStream(File.OpenRead(file), CompressionMode.Decompress)))
+                {
+                    json = reader.ReadToEnd();
+                }
+                Assert.Contains("Qualeria.Calculation.Common.Fast.DTOs.FastCalculationSettings, Qualeria.Calculation.Common", json);
+                using (var writer = new StreamWriter(new GZipStream(File.Create(file), CompressionMode.Compress)))
+                {
+                    writer.Write(json.Replace("Qualeria.Calculation.Common.Fast.DTOs.FastCalculationSettings, Qualeria.Calculation.Common", "Zenvoria.Calculation.Fast.FastCalculationSettings, Zenvoria.Calculation"));
+                }
+
+                var loaded = repository.Load(file);
+
+                Assert.Equal(25, loaded.GetItem(_wall.ID).CalculationSettings.VAT);
             }
             finally
             {
