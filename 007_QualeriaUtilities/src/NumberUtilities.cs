@@ -10,7 +10,7 @@ namespace Qualeria.Utilities
     {
         public static double GetCorrectWidth(double targetHeight, double targetWidth, double sourceHeight, double sourceWidth) 
         {
-            return GetCorrectHeightOrWidth(targetHeight, targetWidth, sourceHeight, sourceWidth, true);
+            return GetCorrectHeightOrWidth(targetHeight, targetWidth, sourceHeight, sourceWidth, false);
         }
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace Qualeria.Utilities
         /// </example>
         public static double GetCorrectHeight(double targetHeight, double targetWidth, double sourceHeight, double sourceWidth) 
         {
-            return GetCorrectHeightOrWidth(targetHeight, targetWidth, sourceHeight, sourceWidth, false);
+            return GetCorrectHeightOrWidth(targetHeight, targetWidth, sourceHeight, sourceWidth, true);
         }
 
         public static double GetCorrectHeightOrWidth(double targetHeight, double targetWidth, double sourceHeight, double sourceWidth, bool getHeight) 
@@ -52,7 +52,7 @@ namespace Qualeria.Utilities
             {
                 if (getHeight) 
                 {
-                    return (sourceHeight * targetRatio);
+                    return (targetWidth * sourceRatio);
                 }
                 return targetWidth;
             }
@@ -60,9 +60,9 @@ namespace Qualeria.Utilities
             {
                 if (getHeight) 
                 {
-                    return targetWidth;
+                    return targetHeight;
                 }
-                return (sourceWidth * targetRatio);
+                return (targetHeight / sourceRatio);
             }
 
             return double.NaN;
