@@ -6,11 +6,22 @@ namespace Qualeria.Utilities
     public static class FileUtils
     {
         /// <summary>
-        /// The folder for temporary and cache files.
+        /// The folder for temporary and cache files: the CustomTempFolder setting of the user, else of
+        /// the machine (Windows registry), else the system's temporary folder.
         /// </summary>
         public static string GetTemporaryFolder()
         {
-            return Path.GetTempPath();
+            string folder = null;
+            if ( OperatingSystem.IsWindows() )
+            {
+                folder = RegistryHelper.GetCurrentUserTemporaryFolder();
+                if ( string.IsNullOrEmpty( folder ) )
+                {
+                    folder = RegistryHelper.GetMachineTemporaryFolder();
+                }
+            }
+
+            return string.IsNullOrEmpty( folder ) ? Path.GetTempPath() : folder;
         }
 
         public static void LogError( Exception exception, string application = null )
