@@ -45,6 +45,10 @@ namespace Qualeria.Calculation.TestApplication
         private bool _postFiltered = true;
         private bool _elementFiltered;
 
+        // The grids hold objects that point back at their owners (a progress item at its period, an invoice line at
+        // its invoice, an item at its in-edges), so each object is written once and referred to after that.
+        private static readonly JsonSerializerSettings _jsonSettings = new JsonSerializerSettings { PreserveReferencesHandling = PreserveReferencesHandling.Objects };
+
         #endregion private fields
         public CalculationListItemDto SelectedCalculationDto { get; }
         public Qualeria.Calculation.Common.Dtos.Calculation SelectedCalculation { get;  set; }
@@ -260,13 +264,13 @@ namespace Qualeria.Calculation.TestApplication
 
             if (saveFile ?? false)
             {
-                File.WriteAllText(dlg.FileName, JsonConvert.SerializeObject(MainDataGrid), Encoding.UTF8);
+                File.WriteAllText(dlg.FileName, JsonConvert.SerializeObject(MainDataGrid, _jsonSettings), Encoding.UTF8);
             }
         }
 
         private void ShowAsText()
         {
-            TextOutput = JsonConvert.SerializeObject(MainDataGrid);
+            TextOutput = JsonConvert.SerializeObject(MainDataGrid, _jsonSettings);
         }
 
         private void GetItems()
