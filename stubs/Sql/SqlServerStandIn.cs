@@ -98,7 +98,10 @@ namespace Qualeria.Stubs.Sql
             return Accesses.Where(a => accessIds.Contains(a.AUAc_ID)).ToList().AsQueryable();
         }
 
-        internal IEnumerable<T> Rows<T>()
+        /// <summary>
+        /// The stored rows of one table.
+        /// </summary>
+        public IEnumerable<T> Rows<T>()
         {
             return _tables[typeof(T)].Rows.Cast<T>();
         }
