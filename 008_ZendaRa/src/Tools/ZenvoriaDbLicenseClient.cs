@@ -107,7 +107,7 @@ namespace ZendaRa.Tools
                     cmd.Parameters["@LicenseKey"].Value = "";
                     cmd.Parameters.AddWithValue("@ProductId", HumanBase32.EncodeText(productCode));
 
-                    cmd.ExecuteNonQuery();
+                    result = (cmd.ExecuteNonQuery() == 1);
                     ZenvoriaDbLicenseClient.Licenses = null;
                 }
             }
