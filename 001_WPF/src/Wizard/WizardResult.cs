@@ -8,8 +8,6 @@ namespace WPF.Wizard
     {
         None,
         One,
-        Two,
-        Three,
         GuideNextPlusFinish
     }
 }
