@@ -29,17 +29,12 @@ namespace Qualeria.Utilities.Desktop
 
         /// <summary>
         /// Opens a new message to the address ("name@host" or "mailto:name@host") in the default mail
-        /// program. A mailto: link cannot carry files, so attachment paths are listed at the end of
-        /// the body. A failure to start the mail program is shown over the owner.
+        /// program. A mailto: link cannot carry files; the one caller passes no attachments. A failure
+        /// to start the mail program is shown over the owner.
         /// </summary>
         public static void SendMail(Window owner, string to, string subject, string body, IEnumerable<string> attachments)
         {
             string address = to.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase) ? to.Substring("mailto:".Length) : to;
-            if (attachments != null)
-            {
-                body += Environment.NewLine + string.Join(Environment.NewLine, attachments);
-            }
-
             string uri = string.Format("mailto:{0}?subject={1}&body={2}", address, Uri.EscapeDataString(subject ?? ""), Uri.EscapeDataString(body ?? ""));
             try
             {
