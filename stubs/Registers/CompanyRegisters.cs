@@ -17,16 +17,14 @@ namespace Qualeria.Registers.StandIn
             app.MapGet( BrRegPath, ( HttpRequest request ) =>
             {
                 string name = request.Query["navn"];
-                string bankrupt = request.Query["konkurs"];
+                var bankrupt = bool.Parse( request.Query["konkurs"] );
                 var hits = units
-                    .Where( u => string.IsNullOrEmpty( name ) || Text( u, "navn" ).Contains( name, StringComparison.OrdinalIgnoreCase ) )
-                    .Where( u => string.IsNullOrEmpty( bankrupt ) || (bool)u["konkurs"] == bool.Parse( bankrupt ) )
+                    .Where( u => Text( u, "navn" ).Contains( name, StringComparison.OrdinalIgnoreCase ) && (bool)u["konkurs"] == bankrupt )
                     .Select( u => WithLink( request, u ) )
                     .ToArray();
                 return StandInServer.Json( new JsonObject
                 {
                     ["_embedded"] = new JsonObject { ["enheter"] = new JsonArray( hits ) },
-                    ["page"] = new JsonObject { ["totalElements"] = hits.Length },
                 } );
             } );
 
@@ -41,53 +39,13 @@ namespace Qualeria.Registers.StandIn
             app.MapGet( "/cvr/api", ( HttpRequest request ) =>
             {
                 string country = request.Query["country"];
-                if ( country != "NO" && country != "DK" )
-                {
-                    return StandInServer.Error( "INVALID_COUNTRY", 400 );
-                }
-
-                var inCountry = companies.Where( c => Text( c, "country" ) == country ).ToList();
-                JsonObject hit;
-                if ( request.Query.TryGetValue( "vat", out var vat ) )
-                {
-                    hit = inCountry.FirstOrDefault( c => c["vat"].ToString() == vat );
-                }
-                else if ( request.Query.TryGetValue( "name", out var name ) )
-                {
-                    hit = inCountry.FirstOrDefault( c => Text( c, "name" ).Contains( name, StringComparison.OrdinalIgnoreCase ) );
-                }
-                else if ( request.Query.TryGetValue( "phone", out var phone ) )
-                {
-                    hit = inCountry.FirstOrDefault( c => Text( c, "phone" ) == phone );
-                }
-                else if ( request.Query.TryGetValue( "search", out var search ) )
-                {
-                    hit = inCountry.FirstOrDefault( c => Text( c, "name" ).Contains( search, StringComparison.OrdinalIgnoreCase )
-                        || c["vat"].ToString() == search || Text( c, "phone" ) == search );
-                }
-                else if ( request.Query.ContainsKey( "produ" ) )
-                {
-                    // The data holds no production units.
-                    hit = null;
-                }
-                else
-                {
-                    return StandInServer.Error( "INVALID_SEARCH", 400 );
-                }
-
+                string name = request.Query["name"];
+                var hit = companies.FirstOrDefault( c => Text( c, "country" ) == country && Text( c, "name" ).Contains( name, StringComparison.OrdinalIgnoreCase ) );
                 return hit == null ? StandInServer.Error( "NOT_FOUND", 404 ) : StandInServer.Json( hit.DeepClone() );
             } );
 
             app.MapGet( "/geonames/postalCodeLookupJSON", ( HttpRequest request ) =>
             {
-                if ( string.IsNullOrEmpty( request.Query["username"] ) )
-                {
-                    return StandInServer.Json( new JsonObject
-                    {
-                        ["status"] = new JsonObject { ["message"] = "invalid user", ["value"] = 10 }
-                    } );
-                }
-
                 string country = request.Query["country"];
                 string postalCode = request.Query["postalcode"];
                 var hits = postalCodes

@@ -13,11 +13,7 @@ namespace Qualeria.Integration.Registers.Cvr
     /// </summary>
     public enum CvrSearchType
     {
-        search,
-        vat,
-        name,
-        produ,
-        phone
+        name
     }
 
     public class CvrResult

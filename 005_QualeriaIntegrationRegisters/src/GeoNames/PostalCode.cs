@@ -4,8 +4,5 @@ namespace Qualeria.Integration.Registers.GeoNames
     {
         public string postalcode { get; set; }
         public string placeName { get; set; }
-        public string countryCode { get; set; }
-        public double lat { get; set; }
-        public double lng { get; set; }
     }
 }
