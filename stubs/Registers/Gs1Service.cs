@@ -19,17 +19,7 @@ namespace Qualeria.Registers.StandIn
 
             app.MapPost( "/gs1/token", async ( HttpRequest request ) =>
             {
-                if ( !request.HasFormContentType )
-                {
-                    return StandInServer.Error( "invalid_request", 400 );
-                }
-
                 var form = await request.ReadFormAsync();
-                if ( form["grant_type"] != "client_credentials" )
-                {
-                    return StandInServer.Error( "unsupported_grant_type", 400 );
-                }
-
                 var client = clients.FirstOrDefault( c => CompanyRegisters.Text( c, "clientId" ) == form["client_id"]
                     && CompanyRegisters.Text( c, "clientSecret" ) == form["client_secret"] );
                 if ( client == null )
@@ -57,7 +47,7 @@ namespace Qualeria.Registers.StandIn
             {
                 var body = await JsonNode.ParseAsync( request.Body );
                 var token = body?["token"]?.GetValue<string>() ?? "";
-                if ( body?["purpose"]?.GetValue<string>() != "AccessToken" || !clientTokens.TryGetValue( token, out var clientId ) )
+                if ( !clientTokens.TryGetValue( token, out var clientId ) )
                 {
                     return StandInServer.Error( "invalid_token", 401 );
                 }
@@ -117,23 +107,12 @@ namespace Qualeria.Registers.StandIn
                         continue;
                     }
 
+                    // The integrator filters with the StartsWith operator only.
                     var value = filter["value"].ToString();
-                    var op = filter["operator"]?.GetValue<string>();
-                    if ( op == "StartsWith" )
-                    {
-                        hits = hits.Where( l => CompanyRegisters.Text( l, field.Value ).StartsWith( value, StringComparison.OrdinalIgnoreCase ) );
-                    }
-                    else if ( op == "Equals" )
-                    {
-                        hits = hits.Where( l => string.Equals( CompanyRegisters.Text( l, field.Value ), value, StringComparison.OrdinalIgnoreCase ) );
-                    }
-                    else
-                    {
-                        return StandInServer.Error( "unknown operator " + op, 400 );
-                    }
+                    hits = hits.Where( l => CompanyRegisters.Text( l, field.Value ).StartsWith( value, StringComparison.OrdinalIgnoreCase ) );
                 }
 
-                var pageSize = (int?)body?["pageSize"] ?? 100;
+                var pageSize = (int)body["pageSize"];
                 var all = hits.OrderBy( l => CompanyRegisters.Text( l, "companyPrefixId" ) ).ThenBy( l => CompanyRegisters.Text( l, "gln" ) ).ToList();
                 var page = all.Take( pageSize ).Select( ToItem ).ToArray();
                 return StandInServer.Json( new JsonObject
@@ -153,10 +132,7 @@ namespace Qualeria.Registers.StandIn
             return new JsonObject
             {
                 ["id"] = Text( "gln" ),
-                ["status"] = "Active",
                 ["companyPrefixId"] = Text( "companyPrefixId" ),
-                ["ownerCompany"] = new JsonObject { ["externalId"] = Text( "orgNo" ) },
-                ["isVisible"] = true,
                 ["locationInfo"] = new JsonObject
                 {
                     ["name"] = Text( "name" ),
