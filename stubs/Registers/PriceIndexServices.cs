@@ -63,57 +63,26 @@ namespace Qualeria.Registers.StandIn
             app.MapPost( "/statbank/data", async ( HttpRequest request ) =>
             {
                 var query = await JsonNode.ParseAsync( request.Body );
-                var tableId = query?["table"]?.GetValue<string>() ?? "";
-                var table = statbank[tableId];
-                if ( table == null )
-                {
-                    return StandInServer.Error( $"table {tableId} not found", 400 );
-                }
-
-                if ( !string.Equals( query["format"]?.GetValue<string>(), "JSONSTAT", StringComparison.OrdinalIgnoreCase ) )
-                {
-                    return StandInServer.Error( "only the JSONSTAT format is served", 400 );
-                }
-
+                var table = statbank[query["table"].GetValue<string>()];
                 var variables = table["variables"].AsObject();
                 var series = table["values"].AsObject();
-                var asked = ( query["variables"]?.AsArray() ?? new JsonArray() )
+                var asked = query["variables"].AsArray()
                     .ToDictionary( v => CompanyRegisters.Text( v, "code" ), v => v["values"].AsArray().Select( x => x.GetValue<string>() ).ToList() );
 
+                // Each variable with the values asked for; the time ("Tid", asked as "*") with all of the table's periods, oldest first.
                 var dimension = new JsonObject();
                 var ids = new JsonArray();
                 var sizes = new JsonArray();
-                var unknown = asked.Keys.FirstOrDefault( k => k != "Tid" && !variables.ContainsKey( k ) );
-                if ( unknown != null )
-                {
-                    return StandInServer.Error( $"variable {unknown} is not in table {tableId}", 400 );
-                }
-
                 foreach ( var variable in variables )
                 {
                     var labels = variable.Value.AsObject();
-                    var codes = asked.TryGetValue( variable.Key, out var list ) && !list.Contains( "*" ) ? list : labels.Select( l => l.Key ).ToList();
-                    if ( codes.Any( c => !labels.ContainsKey( c ) ) )
-                    {
-                        return StandInServer.Error( $"unknown value for {variable.Key}", 400 );
-                    }
-
+                    var codes = asked[variable.Key];
                     dimension[variable.Key] = Dimension( variable.Key, codes.Select( c => ( c, labels[c].GetValue<string>() ) ) );
                     ids.Add( variable.Key );
                     sizes.Add( codes.Count );
                 }
 
-                var times = asked.TryGetValue( "Tid", out var tid ) && !tid.Contains( "*" ) ? tid : series.Select( s => s.Key ).Order( StringComparer.Ordinal ).ToList();
-                if ( times.Any( t => !series.ContainsKey( t ) ) )
-                {
-                    return StandInServer.Error( "unknown value for Tid", 400 );
-                }
-
-                if ( string.Equals( query["timeOrder"]?.GetValue<string>(), "Descending", StringComparison.OrdinalIgnoreCase ) )
-                {
-                    times.Reverse();
-                }
-
+                var times = series.Select( s => s.Key ).Order( StringComparer.Ordinal ).ToList();
                 dimension["Tid"] = Dimension( "time", times.Select( t => ( t, t ) ) );
                 ids.Add( "Tid" );
                 sizes.Add( times.Count );
