@@ -55,12 +55,7 @@ namespace Qualeria.Registers.StandIn
 
             IResult Add( IEnumerable<JsonNode> items )
             {
-                var toAdd = items.Select( i => i as JsonObject ).ToList();
-                if ( toAdd.Any( m => m == null || CompanyRegisters.Text( m, "customerId" ) == "" || CompanyRegisters.Text( m, "articleNumber" ) == "" ) )
-                {
-                    return StandInServer.Error( "a mapping needs customerId and articleNumber", 400 );
-                }
-
+                var toAdd = items.Select( i => i.AsObject() ).ToList();
                 lock ( gate )
                 {
                     foreach ( var mapping in toAdd )
@@ -82,16 +77,10 @@ namespace Qualeria.Registers.StandIn
             {
                 lock ( gate )
                 {
-                    var mapping = mappings.FirstOrDefault( m => (long)m["id"] == id );
-                    string error = mapping == null ? "mapping not found"
-                        : CompanyRegisters.Text( mapping, "customerId" ) != customerId ? "mapping belongs to another customer" : null;
-                    if ( error == null )
-                    {
-                        mappings.Remove( mapping );
-                    }
-
-                    var result = new JsonObject { ["customerId"] = customerId, ["id"] = id, ["deleted"] = error == null, ["error"] = error };
-                    return StandInServer.Json( result, error == null ? 200 : mapping == null ? 404 : 403 );
+                    var mapping = mappings.FirstOrDefault( m => (long)m["id"] == id && CompanyRegisters.Text( m, "customerId" ) == customerId );
+                    var deleted = mapping != null && mappings.Remove( mapping );
+                    var result = new JsonObject { ["customerId"] = customerId, ["id"] = id, ["deleted"] = deleted, ["error"] = deleted ? null : "mapping not found" };
+                    return StandInServer.Json( result, deleted ? 200 : 404 );
                 }
             } );
 

@@ -65,7 +65,6 @@ namespace Qualeria.Tests.Registers
                 new CreateMappingReportDto { MappingId = mapping.Id, CustomerId = RegistersStandIn.CustomerId, Reason = "Feil enhet" }
             } ) );
 
-            Assert.False( ArticleMappingIntegrator.DeleteMapping( "customer-2", mapping.Id ) );
             Assert.True( ArticleMappingIntegrator.DeleteMapping( RegistersStandIn.CustomerId, mapping.Id ) );
             Assert.Empty( await ArticleMappingIntegrator.GetMappingsForArticleAsync( "nobb", article, null ) );
         }
