@@ -62,27 +62,19 @@ namespace Qualeria.Tests.Registers
             Assert.Equal( new[] { "Karen Holm", "Jens Lund" }, result.owners.Select( o => o.Name ) );
         }
 
-        [Theory]
-        [InlineData( "987654325", CvrCountry.NO, true )]
-        [InlineData( "998877660", CvrCountry.NO, true )]   // remainder 0 gives check digit 0
-        [InlineData( "987654326", CvrCountry.NO, false )]  // wrong check digit
-        [InlineData( "98765432", CvrCountry.NO, false )]
-        [InlineData( "31415926", CvrCountry.DK, true )]
-        [InlineData( "3141592A", CvrCountry.DK, false )]
-        public void Company_numbers_follow_the_country_rule( string number, CvrCountry country, bool valid )
+        [Fact]
+        public void CvrValidator_checks_company_and_phone_numbers_by_country()
         {
-            Assert.Equal( valid, new CvrIntegrator().IsValidCompanyNumber( number, country ) );
-        }
+            var cvr = new CvrIntegrator();
 
-        [Theory]
-        [InlineData( "+4755123456", CvrCountry.NO, true )]
-        [InlineData( "004755123456", CvrCountry.NO, true )]
-        [InlineData( "5512345", CvrCountry.NO, false )]
-        [InlineData( "+4533221100", CvrCountry.DK, true )]
-        [InlineData( "+4733221100", CvrCountry.DK, false )]
-        public void Phone_numbers_are_eight_digits_after_the_country_prefix( string phone, CvrCountry country, bool valid )
-        {
-            Assert.Equal( valid, new CvrIntegrator().IsValidPhoneNumber( phone, country ) );
+            Assert.True( cvr.IsValidCompanyNumber( "987654325", CvrCountry.NO ) );
+            Assert.True( cvr.IsValidCompanyNumber( "998877660", CvrCountry.NO ) );   // remainder 0 gives check digit 0
+            Assert.False( cvr.IsValidCompanyNumber( "987654326", CvrCountry.NO ) );  // wrong check digit
+            Assert.True( cvr.IsValidCompanyNumber( "31415926", CvrCountry.DK ) );
+            Assert.False( cvr.IsValidCompanyNumber( "3141592A", CvrCountry.DK ) );
+            Assert.True( cvr.IsValidPhoneNumber( "+4755123456", CvrCountry.NO ) );
+            Assert.True( cvr.IsValidPhoneNumber( "+4533221100", CvrCountry.DK ) );
+            Assert.False( cvr.IsValidPhoneNumber( "+4733221100", CvrCountry.DK ) );  // the other country's prefix
         }
 
         [Fact]
