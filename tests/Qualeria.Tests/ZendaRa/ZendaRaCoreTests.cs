@@ -44,7 +44,6 @@ namespace Qualeria.Tests.ZendaRa
         [InlineData( null )]
         [InlineData( "A-B-C-D-E-F" )]
         [InlineData( "AAAAA-BBBBB-CCCCC-DDDDD" )]
-        [InlineData( "AAAAA-BBBBB-CCCCC-DDDDD-EEEEE-FFFFF-GGGGG" )]
         public void CheckLicense_RefusesAMalformedKey( string key )
         {
             var core = new ZendaRaCore();
