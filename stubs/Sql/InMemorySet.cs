@@ -92,7 +92,7 @@ namespace Qualeria.Stubs.Sql
         }
     }
 
-    internal class InMemoryQuery<T> : IOrderedQueryable<T>, IInMemoryQueryable
+    internal class InMemoryQuery<T> : IOrderedQueryable<T>
     {
         private readonly InMemoryQueryProvider _provider;
 
@@ -107,16 +107,6 @@ namespace Qualeria.Stubs.Sql
         public Expression Expression { get; }
 
         public IQueryProvider Provider => _provider;
-
-        Expression IInMemoryQueryable.ForEntityFramework(SqlServerStandIn database)
-        {
-            return Expression;
-        }
-
-        Expression IInMemoryQueryable.ForObjects()
-        {
-            return Expression;
-        }
 
         public IEnumerator<T> GetEnumerator()
         {
