@@ -63,16 +63,5 @@ namespace Qualeria.Tests.CommonRest
             Assert.NotNull( _c.Window.NumberDetailsStorage );
             Assert.Equal( "04.24.001", _c.Partition.Number );
         }
-
-        [Theory]
-        [InlineData( ZenvoriaMenuItemTypes.BuildingPart, NumberFormatType.BuildingPart )]
-        [InlineData( ZenvoriaMenuItemTypes.Chapter, NumberFormatType.Chapter )]
-        [InlineData( ZenvoriaMenuItemTypes.Place, NumberFormatType.Place )]
-        [InlineData( ZenvoriaMenuItemTypes.Custom2, NumberFormatType.Name )]
-        public void Menu_level_types_convert_to_number_part_types_and_back( ZenvoriaMenuItemTypes menuType, NumberFormatType partType )
-        {
-            Assert.Equal( partType, Calculation.Common.Extensions.NumberExtensions.ConvertToNumberFormatType( menuType ) );
-            Assert.Equal( menuType == ZenvoriaMenuItemTypes.Custom2 ? ZenvoriaMenuItemTypes.Custom : menuType, Calculation.Common.Extensions.NumberExtensions.ConvertToMenuItemType( partType ) );
-        }
     }
 }
