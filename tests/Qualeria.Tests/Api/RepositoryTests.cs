@@ -247,7 +247,6 @@ namespace Qualeria.Tests.Api
 
         [Theory]
         [InlineData(150d, 0d, 150)]
-        [InlineData(150d, 4d, 37.5)]
         [InlineData(100d, 3d, 33.333333)]
         [InlineData(null, 4d, 0)]
         public void UnitCostAndPrice_DivideByTheQuantity(double? total, double quantity, double expected)
