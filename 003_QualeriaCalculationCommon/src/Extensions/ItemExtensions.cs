@@ -1,7 +1,6 @@
 using Qualeria.Calculation.Common.Interfaces;
 using Qualeria.Calculation.Common.Markup;
 using System;
-using System.Collections.Concurrent;
 using System.Linq;
 using System.Text;
 
@@ -14,8 +13,6 @@ namespace Qualeria.Calculation.Common.Extensions
     /// </summary>
     public static class ItemExtensions
     {
-        private static readonly ConcurrentDictionary<string, CalculationMarkup> _markups = new ConcurrentDictionary<string, CalculationMarkup>();
-
         public static bool IsRoot(this ICalculationItem item) => item?.ItemType == 'C';
 
         public static bool IsGroup(this ICalculationItem item) => item?.ItemType == 'G';
@@ -116,7 +113,7 @@ namespace Qualeria.Calculation.Common.Extensions
                 return null;
             }
 
-            return _markups.GetOrAdd(data, CalculationMarkup.Load).GetMarkupItem(number);
+            return CalculationMarkup.Load(data).GetMarkupItem(number);
         }
 
         /// <summary>
