@@ -200,8 +200,8 @@ namespace Qualeria.Calculation.Common
 
         /// <summary>
         /// The file holds the tree as out-edges from the root. Gives each edge to its target's
-        /// in-edges and the items, edges and selected tags to the calculation, as a load from the
-        /// storage does.
+        /// in-edges and the items, edges, selected tags and formula reference keys to the
+        /// calculation, as a load from the storage does.
         /// </summary>
         private static void ConnectLoadedItems(FastCalculation calculation)
         {
@@ -235,6 +235,7 @@ namespace Qualeria.Calculation.Common
 
             calculation.SetAllEdges(edges);
             calculation.SetAllItems(items);
+            edges.ForEach(calculation.AddReferenceKeys);
         }
 
         public IDictionary<Guid, List<FastDocument>> GetDocuments(FastCalculation calculation)

@@ -50,9 +50,16 @@ namespace Qualeria.Calculation.Common
             Index = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// Reads a monthly key such as "2023M03" or a quarterly key such as "2023Q1", where a
+        /// quarter counts as its last month (Q1 is month 3).
+        /// </summary>
         public IndexItem(string datum, double index)
-            : this(datum, index.ToString(System.Globalization.CultureInfo.InvariantCulture))
         {
+            string[] d = datum.Split(new[] { 'M', 'Q' });
+            Month = datum.Contains("Q") ? int.Parse(d[1]) * 3 : int.Parse(d[1]);
+            Year = int.Parse(d[0]);
+            Index = index;
         }
 
         public IndexItem(int year, double index)

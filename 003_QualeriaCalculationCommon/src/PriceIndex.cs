@@ -106,7 +106,7 @@ namespace Qualeria.Calculation.Common
             string path = string.Empty;
             try
             {
-                path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(PriceIndex)).Location), @"Resources\indices.txt");
+                path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(PriceIndex)).Location), "Resources", "indices.txt");
             }
             catch
             {
@@ -119,7 +119,7 @@ namespace Qualeria.Calculation.Common
                 // through Uri.LocalPath.
                 path = System.Reflection.Assembly.GetAssembly(typeof(PriceIndex)).CodeBase;
                 path = System.IO.Path.GetDirectoryName(path);
-                path = System.IO.Path.Combine(path, @"Resources\indices.txt");
+                path = System.IO.Path.Combine(path, "Resources", "indices.txt");
                 path = new Uri(path).LocalPath;
             }
 

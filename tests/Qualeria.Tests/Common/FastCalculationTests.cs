@@ -74,6 +74,7 @@ namespace Qualeria.Tests.Common
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".calc");
             var repository = new CalculationRepository(null);
+            _edges.Last().QuantityString = "[1.1].SK/100";
             try
             {
                 repository.Save(_calc, file);
@@ -92,6 +93,9 @@ namespace Qualeria.Tests.Common
                 Assert.Same(loaded.CalculationSettings, timber.CalculationSettings);
                 Assert.Equal("[1.1].Quantity*2", loaded.GetItem(_floor.ID).InEdges.Single().QuantityString);
                 Assert.Equal(_calc.Root.FullCost, loaded.Root.FullCost, 6);
+                // A formula that refers to a price still follows it after the load.
+                loaded.GetItem(_wall.ID).InEdges.Single().Quantity = 12;
+                Assert.Equal(45, loaded.GetItem(_timber.ID).InEdges.Single(e => e.Source.ID == _floor.ID).Quantity, 6);
             }
             finally
             {

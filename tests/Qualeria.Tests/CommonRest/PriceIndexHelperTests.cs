@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Qualeria.Tests.CommonRest
 {
+    [Collection( "Price index services" )]
     public class PriceIndexHelperTests
     {
         [Fact]
@@ -24,6 +25,16 @@ namespace Qualeria.Tests.CommonRest
             Assert.Equal( 14, PriceIndexHelper.PriceIndices.Count );
             var newest = PriceIndexHelper.PriceIndices[0];
             Assert.Equal( ( 2024, 2, 134.2 ), ( newest.Year, newest.Month, newest.Index ) );
+
+            // The Danish series comes from StatBank by quarter; a quarter counts as its last month.
+            PriceIndexHelper.CountryCode = "da";
+            PriceIndexHelper.PriceIndices = new List<IndexItem>();
+            PriceIndexHelper.InitializeDefault();
+            PriceIndexHelper.CountryCode = null;
+
+            Assert.Equal( new[] { 124.0, 123.1, 122.4, 122.0, 121.3 }, PriceIndexHelper.PriceIndices.Select( i => i.Index ) );
+            Assert.Equal( ( 2024, 3 ), ( PriceIndexHelper.PriceIndices[0].Year, PriceIndexHelper.PriceIndices[0].Month ) );
+            Assert.Equal( ( 2023, 12 ), ( PriceIndexHelper.PriceIndices[1].Year, PriceIndexHelper.PriceIndices[1].Month ) );
         }
 
         [Fact]
@@ -43,6 +54,12 @@ namespace Qualeria.Tests.CommonRest
             var newest = PriceIndexHelper.PriceIndices[0];
             Assert.Equal( ( 2023, 6, 134.1 ), ( newest.Year, newest.Month, newest.Index ) );
             Assert.Equal( ( 2023, 1 ), ( PriceIndexHelper.PriceIndices[5].Year, PriceIndexHelper.PriceIndices[5].Month ) );
+
+            // The older static list, first read here with the same dead service and nothing cached,
+            // falls back to the indices.txt copied beside the assembly.
+            PriceIndexRepository._cache.Remove( PriceIndexRepository.DefaultIndexId );
+            Assert.Equal( 6, PriceIndex.PriceIndices.Count );
+            Assert.Equal( ( 2023, 6, 134.1 ), ( PriceIndex.PriceIndices[0].Year, PriceIndex.PriceIndices[0].Month, PriceIndex.PriceIndices[0].Index ) );
         }
     }
 }

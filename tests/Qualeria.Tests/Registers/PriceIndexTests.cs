@@ -3,6 +3,7 @@ using Xunit;
 
 namespace Qualeria.Tests.Registers
 {
+    [Collection( "Price index services" )]
     public class PriceIndexTests
     {
         public PriceIndexTests()
