@@ -1,7 +1,7 @@
 /*
  * Wraps two date pickers as a start and end date chooser. Each picker change is re-raised as this
- * control's own event and also signals that the computed span changed. Callers check the range on
- * demand with ValidateFromAndToDate.
+ * control's own event; a change of FromDate or ToDate signals that the computed span changed.
+ * Callers check the range on demand with ValidateFromAndToDate.
  */
 using System;
 using System.Windows;
@@ -23,7 +23,7 @@ namespace WPF
                 nameof(FromDate),
                 typeof(DateTime?),
                 typeof(DateIntervalUserControl),
-                new UIPropertyMetadata(null)
+                new UIPropertyMetadata(null, OnDateChanged)
             );
 
         public DateTime? ToDate
@@ -37,7 +37,7 @@ namespace WPF
                 nameof(ToDate),
                 typeof(DateTime?),
                 typeof(DateIntervalUserControl),
-                new UIPropertyMetadata(null)
+                new UIPropertyMetadata(null, OnDateChanged)
             );
 
         /// <summary>
@@ -55,6 +55,15 @@ namespace WPF
 
                 return null;
             }
+        }
+
+        /// <summary>
+        /// TimeSpan has no backing property, so bindings learn that it changed from here, once
+        /// FromDate or ToDate holds the new date.
+        /// </summary>
+        private static void OnDateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((DateIntervalUserControl)d).SendPropertyChanged("TimeSpan");
         }
         #endregion
 
@@ -98,15 +107,11 @@ namespace WPF
         private void _fromDateDatePicker_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
             SelectedFromDateChanged(this, e);
-            // TimeSpan has no backing property, so this call is the only way bindings learn that
-            // it changed.
-            SendPropertyChanged("TimeSpan");
         }
 
         private void _toDateDatePicker_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
             SelectedToDateChanged(this, e);
-            SendPropertyChanged("TimeSpan");
         }
     }
 }
