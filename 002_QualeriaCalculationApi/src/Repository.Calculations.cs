@@ -82,7 +82,7 @@ namespace Qualeria.Calculation.Api
             {
                 Id = calc.ID,
                 Name = calc.Name,
-                ProjectId = calc.Ca_CalculationProject?.ProjectID ?? Guid.Empty,
+                ProjectId = calc.Ca_CalculationProject.ProjectID ?? Guid.Empty,
                 CalculationSettings = settings
             };
 

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Qualeria.Calculation.Common.Dtos;
@@ -22,12 +21,7 @@ namespace Qualeria.Calculation.Api
         /// </summary>
         public IEnumerable<Tag> GetAllUsedTags()
         {
-            if (Calculation == null)
-            {
-                throw new ArgumentNullException(nameof(Calculation));
-            }
-
-            return Calculation.AllSelectedTags.Select(t => t.Tag).Where(t => t != null).Distinct().OrderBy(t => t.Number).ToList();
+            return Calculation.AllSelectedTags.Select(t => t.Tag).Distinct().OrderBy(t => t.Number).ToList();
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Qualeria.Stubs.Sql
 {
     public class SqlServerStandIn : Entities
     {
-        public const string ConnectionString = "metadata=res://*/Entity.SimpleEntities.csdl|res://*/Entity.SimpleEntities.ssdl|res://*/Entity.SimpleEntities.msl;"
+        private const string ConnectionString = "metadata=res://*/Entity.SimpleEntities.csdl|res://*/Entity.SimpleEntities.ssdl|res://*/Entity.SimpleEntities.msl;"
             + "provider=System.Data.SqlClient;provider connection string=\"Data Source=127.0.0.1;Initial Catalog=StandIn\"";
 
         private readonly Dictionary<Type, IInMemoryTable> _tables = new Dictionary<Type, IInMemoryTable>();
