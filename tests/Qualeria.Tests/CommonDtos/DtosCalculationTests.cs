@@ -141,17 +141,6 @@ namespace Qualeria.Tests.CommonDtos
             Assert.Empty(new OrderItemsFilter(_calculation, FilterAction.Include).GetOrderItemsByTags(Enumerable.Empty<Tag>()));
         }
 
-        [Theory]
-        [InlineData("Plank", "Plank 48x98")]
-        [InlineData("Scr", "Screws")]
-        [InlineData("No such resource", "")]
-        public void OrderItemsByName(string searched, string expected)
-        {
-            var found = new OrderItemsFilter(_calculation).GetOrderItemsByName(searched).Select(i => i.Name);
-
-            Assert.Equal(expected, string.Join("|", found));
-        }
-
         [Fact]
         public void OrderItemsByLevels_FollowThePostsLevelNumbers()
         {

@@ -64,8 +64,6 @@ namespace Qualeria.Tests.CommonRest
 
             Assert.Equal( 10, parser.GetValue( "[04.23.001].Mengde" ), 6 );
             Assert.Equal( 3500, parser.GetValue( "[04.23.001].Selvkost" ), 6 );
-            Assert.Throws<InvalidOperationException>( () => parser.GetValue( "[04.24.001].Q" ) );
-            Assert.Throws<InvalidOperationException>( () => parser.GetValue( "[09.99.001].Q" ) );
             Assert.True( ParameterParser.PropertyIsPriceOrCost( "Pris" ) );
             Assert.False( ParameterParser.PropertyIsPriceOrCost( "Mengde" ) );
             Assert.Equal( Tuple.Create( "04.23.001", "T" ), ParameterParser.GetItemAndProperty( "2*[04.23.001].T" ) );

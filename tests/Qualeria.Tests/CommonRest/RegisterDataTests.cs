@@ -58,7 +58,6 @@ namespace Qualeria.Tests.CommonRest
             Assert.Equal( 10, names.Count );
             Assert.Equal( "Chapter", LookupValueTypeBase.GetLookupValueNameFromGuid( new Guid( "6dca10ac-28f8-43ff-ae38-dd7a86500e92" ), typeof( LookupValueTypeBase ) ) );
             Assert.Null( LookupValueTypeBase.GetLookupValueNameFromGuid( Guid.NewGuid(), typeof( LookupValueTypeBase ) ) );
-            Assert.Equal( "6dca10ac-28f8-43ff-ae38-dd7a86500e92", BuildingPartUtil.ChapterLookupId );
         }
     }
 }

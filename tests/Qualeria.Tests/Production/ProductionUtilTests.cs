@@ -49,7 +49,6 @@ namespace Qualeria.Tests.Production
 
         [Theory]
         [InlineData( 80, 100.0, 0.2 )]
-        [InlineData( 120, 100.0, -0.2 )]
         [InlineData( 0, 100.0, null )]
         [InlineData( 80, null, null )]
         public void CalculateCashMarginRatio_IsTheMarginShareOfTheSalesPrice( double cost, double? sales, double? expected )

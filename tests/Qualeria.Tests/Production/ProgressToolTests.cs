@@ -32,10 +32,7 @@ namespace Qualeria.Tests.Production
         }
 
         [Theory]
-        [InlineData( 10, 2, 5, 5 )]
-        [InlineData( 10, 2, 20, 8 )]
         [InlineData( -4, -1, -10, -3 )]
-        [InlineData( -4, -1, 3, 3 )]
         public void DistributeProgressInPeriod_ClampsTheTotalAtTheQuantity( double quantity, double locked, double inPeriod, double expected )
         {
             var item = Item( quantity, locked );

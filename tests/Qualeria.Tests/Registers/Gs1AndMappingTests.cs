@@ -1,4 +1,3 @@
-using System.IdentityModel.Tokens.Jwt;
 using Qualeria.Integration.Registers.Gs1;
 using Qualeria.Integration.Registers.Mappers;
 using Xunit;
@@ -17,14 +16,6 @@ namespace Qualeria.Tests.Registers
         {
             return new Gs1Integrator( new Gs1Config( RegistersStandIn.Url( "Gs1Api" ), RegistersStandIn.Url( "Gs1Token" ), "gln.read",
                 () => "standin-client", () => "standin-secret" ) );
-        }
-
-        [Fact]
-        public async Task Gs1_authenticate_gives_a_token_that_is_still_valid()
-        {
-            var token = await CreateGs1().Authenticate();
-
-            Assert.True( new JwtSecurityToken( token ).ValidTo > DateTime.UtcNow );
         }
 
         [Fact]

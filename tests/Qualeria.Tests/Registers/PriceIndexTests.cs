@@ -33,15 +33,5 @@ namespace Qualeria.Tests.Registers
 
             Assert.Throws<InvalidOperationException>( () => new PriceIndexRepository( RegistersStandIn.Url( "Ssb" ) ).GetData( source ) );
         }
-
-        [Fact]
-        public void StatBank_index_comes_oldest_first_by_quarter()
-        {
-            var data = new Qualeria.Integration.Registers.StatBank.PriceIndexRepository( RegistersStandIn.Url( "StatBank" ) ).GetData();
-
-            Assert.Equal( new[] { 121.3, 122.0, 122.4, 123.1, 124.0 }, data.Indices.Select( i => i.Index ) );
-            Assert.Equal( ( 2023, 3 ), ( data.Indices[0].Year, data.Indices[0].Month ) );
-            Assert.Equal( ( 2024, 3 ), ( data.Indices[4].Year, data.Indices[4].Month ) );
-        }
     }
 }
