@@ -19,9 +19,13 @@ namespace Qualeria.Utilities.Desktop
             using (var input = new MemoryStream(data))
             using (var image = Image.FromStream(input))
             {
-                double scale = Math.Min(1d, Math.Min((double)maxWidth / image.Width, (double)maxHeight / image.Height));
-                int width = Math.Max(1, (int)Math.Round(image.Width * scale));
-                int height = Math.Max(1, (int)Math.Round(image.Height * scale));
+                int width = image.Width;
+                int height = image.Height;
+                if (width > maxWidth || height > maxHeight)
+                {
+                    width = Math.Max(1, (int)Math.Round(NumberUtilities.GetCorrectWidth(maxHeight, maxWidth, image.Height, image.Width)));
+                    height = Math.Max(1, (int)Math.Round(NumberUtilities.GetCorrectHeight(maxHeight, maxWidth, image.Height, image.Width)));
+                }
 
                 using (var resized = new Bitmap(image, width, height))
                 using (var output = new MemoryStream())

@@ -1,16 +1,16 @@
 /*
- * Turns rich text into a TextBlock in two steps: the text (RTF, FlowDocument XAML or plain text,
- * told apart as RtfToFlowConverter does) is read into XAML paragraphs, and those paragraphs become
- * the lines of a wrapping TextBlock built on the given dispatcher's thread.
+ * Turns rich text into a TextBlock in two steps: RtfToFlowConverter reads the text (RTF,
+ * FlowDocument XAML or plain text) into a document whose content is saved as XAML paragraphs, and
+ * those paragraphs become the lines of a wrapping TextBlock built on the given dispatcher's thread.
  */
-using System.IO;
+using System.Globalization;
 using System.Linq;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Markup;
 using System.Windows.Threading;
+using WPF;
 
 namespace Qualeria.Utilities.Desktop
 {
@@ -21,24 +21,9 @@ namespace Qualeria.Utilities.Desktop
         /// </summary>
         public static string GetStringAsXamlParagraphs(string text)
         {
-            var document = new FlowDocument();
-            var range = new TextRange(document.ContentStart, document.ContentEnd);
-            string trimmed = text.Trim();
-            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(text)))
-            {
-                if (trimmed.StartsWith("{\\rtf"))
-                    range.Load(stream, DataFormats.Rtf);
-                else if (trimmed.StartsWith("<Flow"))
-                    range.Load(stream, DataFormats.Xaml);
-                else
-                    range.Load(stream, DataFormats.Text);
-            }
-
-            using (var stream = new MemoryStream())
-            {
-                range.Save(stream, DataFormats.Xaml);
-                return Encoding.UTF8.GetString(stream.ToArray());
-            }
+            // The document's width does not reach its saved content, so it is left unset.
+            var document = (FlowDocument)new RtfToFlowConverter().Convert(new object[] { text, double.NaN }, typeof(FlowDocument), null, CultureInfo.CurrentCulture);
+            return FlowDocumentConverter.SerializeFlowDocument(document);
         }
 
         /// <summary>
