@@ -21,7 +21,6 @@ namespace WPF
         public ExplanationMessageBox(string header, string subHeader, T defaultValue)
         {
             _defaultValue = defaultValue;
-            _result = defaultValue;
 
             var top = new DefaultHeaderControl() { Title = header, Description1 = subHeader };
             DockPanel.SetDock(top, Dock.Top);

@@ -28,14 +28,13 @@ namespace Qualeria.Utilities.Desktop
         }
 
         /// <summary>
-        /// Opens a new message to the address ("name@host" or "mailto:name@host") in the default mail
+        /// Opens a new message to the mailto: address (e.g. "mailto:name@host") in the default mail
         /// program. A mailto: link cannot carry files; the one caller passes no attachments. A failure
         /// to start the mail program is shown over the owner.
         /// </summary>
         public static void SendMail(Window owner, string to, string subject, string body, IEnumerable<string> attachments)
         {
-            string address = to.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase) ? to.Substring("mailto:".Length) : to;
-            string uri = string.Format("mailto:{0}?subject={1}&body={2}", address, Uri.EscapeDataString(subject ?? ""), Uri.EscapeDataString(body ?? ""));
+            string uri = string.Format("{0}?subject={1}&body={2}", to, Uri.EscapeDataString(subject), Uri.EscapeDataString(body));
             try
             {
                 Process.Start(new ProcessStartInfo(uri) { UseShellExecute = true });

@@ -12,16 +12,11 @@ namespace Qualeria.Utilities.Desktop
     public static class WindowExtensions
     {
         /// <summary>
-        /// The window of the application that has the focus, else its main window; null without an
-        /// application. Callable from any thread.
+        /// The window of the application that has the focus, else its main window. Callable from
+        /// any thread.
         /// </summary>
         public static Window GetActiveWindow(this Application application)
         {
-            if (application == null)
-            {
-                return null;
-            }
-
             Func<Window> find = () => application.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive) ?? application.MainWindow;
             return application.CheckAccess() ? find() : application.Dispatcher.Invoke(find);
         }
