@@ -6,9 +6,9 @@ namespace Qualeria.Integration.Registers.Mappers
         /// Normalises a unit so that mappings match whatever way the unit was written: trimmed, lower case,
         /// and superscript powers as plain digits ("M²" and "m2" both become "m2").
         /// </summary>
-        public static string TransformUnit( this string unit )
+        public static string TransformUnit(this string unit)
         {
-            return unit?.Trim().ToLowerInvariant().Replace( "²", "2" ).Replace( "³", "3" );
+            return unit?.Trim().ToLowerInvariant().Replace("²", "2").Replace("³", "3");
         }
     }
 }
