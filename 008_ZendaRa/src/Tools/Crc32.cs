@@ -24,29 +24,29 @@ namespace ZendaRa.Tools
             _crc = 0xFFFFFFFF;
         }
 
-        protected override void HashCore( byte[] array, int ibStart, int cbSize )
+        protected override void HashCore(byte[] array, int ibStart, int cbSize)
         {
-            for ( int i = ibStart; i < ibStart + cbSize; i++ )
+            for (int i = ibStart; i < ibStart + cbSize; i++)
             {
-                _crc = ( _crc >> 8 ) ^ Table[( _crc ^ array[i] ) & 0xFF];
+                _crc = (_crc >> 8) ^ Table[(_crc ^ array[i]) & 0xFF];
             }
         }
 
         protected override byte[] HashFinal()
         {
             uint value = ~_crc;
-            return new[] { (byte)( value >> 24 ), (byte)( value >> 16 ), (byte)( value >> 8 ), (byte)value };
+            return new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
         }
 
         private static uint[] CreateTable()
         {
             var table = new uint[256];
-            for ( uint i = 0; i < 256; i++ )
+            for (uint i = 0; i < 256; i++)
             {
                 uint entry = i;
-                for ( int bit = 0; bit < 8; bit++ )
+                for (int bit = 0; bit < 8; bit++)
                 {
-                    entry = ( entry & 1 ) != 0 ? ( entry >> 1 ) ^ 0xEDB88320 : entry >> 1;
+                    entry = (entry & 1) != 0 ? (entry >> 1) ^ 0xEDB88320 : entry >> 1;
                 }
                 table[i] = entry;
             }
