@@ -1,16 +1,9 @@
-using System;
-
 namespace Qualeria.Production.Common.Dtos
 {
+    /// <summary>
+    /// Skabelon til timeregistrering på aktiviteter i skyen
+    /// </summary>
     public class ActivityTemplate : SyncTemplate
     {
-        /// <summary>
-        /// Skabelon til timeregistrering på aktiviteter i skyen
-        /// </summary>
-        public ActivityTemplate()
-        {
-            Id = Guid.NewGuid();
-            Type = SyncTemplateType.HourRegistrationCloudActivity;
-        }
     }
 }
