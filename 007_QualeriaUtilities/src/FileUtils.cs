@@ -24,22 +24,17 @@ namespace Qualeria.Utilities
             return string.IsNullOrEmpty( folder ) ? Path.GetTempPath() : folder;
         }
 
-        public static void LogError( Exception exception, string application = null )
-        {
-            LogError( exception?.ToString(), application );
-        }
-
         /// <summary>
-        /// Appends the message with a time stamp to Error.log in the application's folder under the
+        /// Appends the exception with a time stamp to Error.log in the application's folder under the
         /// temporary folder. Logging never throws: it is called from catch blocks.
         /// </summary>
-        public static void LogError( string message, string application = null )
+        public static void LogError( Exception exception, string application = "Qualeria" )
         {
             try
             {
-                var folder = Path.Combine( GetTemporaryFolder(), string.IsNullOrEmpty( application ) ? "Qualeria" : application );
+                var folder = Path.Combine( GetTemporaryFolder(), application );
                 Directory.CreateDirectory( folder );
-                File.AppendAllText( Path.Combine( folder, "Error.log" ), $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} {message}{Environment.NewLine}" );
+                File.AppendAllText( Path.Combine( folder, "Error.log" ), $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} {exception}{Environment.NewLine}" );
             }
             catch ( Exception )
             {

@@ -28,19 +28,13 @@ namespace Qualeria.Utilities
         }
 
         /// <summary>
-        /// A hash code combined from the hash codes of all the given values (null counts as 0).
+        /// A hash code combined from the hash codes of both values (null counts as 0).
         /// </summary>
-        public static int GetCombinedHashCode( this object first, params object[] others )
+        public static int GetCombinedHashCode( this object first, object second )
         {
             unchecked
             {
-                int hash = 17 * 31 + ( first?.GetHashCode() ?? 0 );
-                foreach ( var other in others )
-                {
-                    hash = hash * 31 + ( other?.GetHashCode() ?? 0 );
-                }
-
-                return hash;
+                return ( 17 * 31 + ( first?.GetHashCode() ?? 0 ) ) * 31 + ( second?.GetHashCode() ?? 0 );
             }
         }
     }

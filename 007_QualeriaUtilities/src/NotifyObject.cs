@@ -16,18 +16,7 @@ namespace Qualeria.Utilities
         /// </summary>
         public static string GetPropertyName<T>( Expression<Func<T>> propertyExpression )
         {
-            var body = propertyExpression.Body;
-            if ( body is UnaryExpression unary )
-            {
-                body = unary.Operand;
-            }
-
-            if ( body is MemberExpression member )
-            {
-                return member.Member.Name;
-            }
-
-            throw new ArgumentException( "The expression does not read a property: " + propertyExpression, nameof( propertyExpression ) );
+            return ( (MemberExpression)propertyExpression.Body ).Member.Name;
         }
 
         protected void RaisePropertyChanged<T>( Expression<Func<T>> propertyExpression )

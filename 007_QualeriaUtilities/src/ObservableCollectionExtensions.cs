@@ -7,18 +7,15 @@ namespace Qualeria.Utilities
     public static class ObservableCollectionExtensions
     {
         /// <summary>
-        /// Removes every item that matches, one by one so each removal is announced. Returns how
-        /// many were removed.
+        /// Removes every item that matches, one by one so each removal is announced.
         /// </summary>
-        public static int RemoveAll<T>( this ObservableCollection<T> collection, Func<T, bool> match )
+        public static void RemoveAll<T>( this ObservableCollection<T> collection, Func<T, bool> match )
         {
             var toRemove = collection.Where( match ).ToList();
             foreach ( var item in toRemove )
             {
                 collection.Remove( item );
             }
-
-            return toRemove.Count;
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Linq;
 
 namespace Qualeria.Utilities
 {
@@ -15,7 +14,7 @@ namespace Qualeria.Utilities
 
         public ObservableEnumerable( IEnumerable<T> source )
         {
-            _source = source ?? Enumerable.Empty<T>();
+            _source = source;
             if ( _source is INotifyCollectionChanged observable )
             {
                 observable.CollectionChanged += ( sender, e ) => CollectionChanged?.Invoke( this, e );
