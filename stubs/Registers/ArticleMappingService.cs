@@ -1,5 +1,5 @@
 // Stand-in for the article mapping service that 005 calls (mapping/...): HTTP Basic users from the
-// "mappingUsers" entry of registers-data.json; the mappings and reports posted to it are kept in memory.
+// "mappingUsers" entry of registers-data.json; the mappings posted to it are kept in memory.
 using System.Text;
 using System.Text.Json.Nodes;
 
@@ -10,7 +10,6 @@ namespace Qualeria.Registers.StandIn
         public static void Map( WebApplication app, JsonArray users )
         {
             var mappings = new List<JsonObject>();
-            var reports = new List<JsonNode>();
             var gate = new object();
             long lastId = 0;
 
@@ -94,7 +93,6 @@ namespace Qualeria.Registers.StandIn
                         return StandInServer.Error( "mapping not found", 404 );
                     }
 
-                    reports.AddRange( items.Select( r => r.DeepClone() ) );
                     return StandInServer.Json( new JsonObject { ["reported"] = items.Count } );
                 }
             } );
