@@ -3,6 +3,7 @@
  */
 using System;
 using System.ComponentModel;
+using Qualeria.Integration.Registers.Ssb;
 
 namespace Qualeria.Calculation.Common
 {
@@ -51,14 +52,14 @@ namespace Qualeria.Calculation.Common
         }
 
         /// <summary>
-        /// Reads a monthly key such as "2023M03" or a quarterly key such as "2023Q1", where a
-        /// quarter counts as its last month (Q1 is month 3).
+        /// Reads a monthly key such as "2023M03" or a quarterly key such as "2023Q1" as the
+        /// statistics registers' IndexValue does, where a quarter counts as its last month (Q1 is month 3).
         /// </summary>
         public IndexItem(string datum, double index)
         {
-            string[] d = datum.Split(new[] { 'M', 'Q' });
-            Month = datum.Contains("Q") ? int.Parse(d[1]) * 3 : int.Parse(d[1]);
-            Year = int.Parse(d[0]);
+            var value = new IndexValue { MonthAndYear = datum };
+            Month = value.Month;
+            Year = value.Year;
             Index = index;
         }
 

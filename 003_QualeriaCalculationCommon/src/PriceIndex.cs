@@ -78,9 +78,8 @@ namespace Qualeria.Calculation.Common
                     {
                         var repo = new PriceIndexRepository(Utils.PriceIndexHelper.SsbUrl);
                         var data = repo.GetData(PriceIndexRepository.GetSources()?.FirstOrDefault(i => i.Id == PriceIndexRepository.DefaultIndexId), 5000);
-                        // Each value of the default index becomes an IndexItem, parsed year first
-                        // as in IndexItem(string, string), then the list is sorted by year and
-                        // month descending.
+                        // Each value of the default index becomes an IndexItem from its period key
+                        // and value, then the list is sorted by year and month descending.
                         if (data != null && data.TryGetValue(PriceIndexRepository.DefaultIndexName, out var index))
                             PriceIndices = new List<IndexItem>(index.Indices.Select(i => new IndexItem(i.MonthAndYear, i.Index)).OrderByDescending(i => i.Year).ThenByDescending(i => i.Month).ToList());
                     }
