@@ -2,6 +2,5 @@ namespace Qualeria.Calculation.Common.Contact.Interfaces
 {
     public interface IContact
     {
-        string EMail { get; set; }
     }
 }

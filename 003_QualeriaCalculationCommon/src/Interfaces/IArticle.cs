@@ -1,5 +1,3 @@
-using System;
-
 namespace Qualeria.Calculation.Common.Interfaces
 {
     /// <summary>
@@ -7,20 +5,5 @@ namespace Qualeria.Calculation.Common.Interfaces
     /// </summary>
     public interface IArticle
     {
-        Guid ID { get; set; }
-
-        string Name { get; set; }
-
-        double? Rate { get; set; }
-
-        bool IsUnitSalary { get; }
-
-        Guid? GroupID { get; set; }
-
-        IArticleGroup ArticleGroup { get; }
-
-        Guid? SupplierID { get; set; }
-
-        ISupplier Supplier { get; }
     }
 }

@@ -5,6 +5,5 @@ namespace Qualeria.Calculation.Common.Interfaces
     /// </summary>
     public interface IAuthentication
     {
-        IUser User { get; }
     }
 }

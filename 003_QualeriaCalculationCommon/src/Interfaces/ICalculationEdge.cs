@@ -34,9 +34,6 @@ namespace Qualeria.Calculation.Common.Interfaces
         double? Capasity { get; set; }
         string TariffData { get; set; }
 
-        double Rate { get; set; }
-        void RefreshRate();
-
         double FullCost { get; set; }
         double MaterialCost { get; set; }
         double SubcontractorCost { get; set; }

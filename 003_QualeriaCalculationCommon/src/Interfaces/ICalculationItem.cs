@@ -17,21 +17,13 @@ namespace Qualeria.Calculation.Common.Interfaces
         Guid CalculationId { get; set; }
         ItemSubType ItemSubType { get; set; }
         string Name { get; set; }
-        string DisplayName { get; }
         string Description { get; set; }
-        string DescriptionHtml { get; set; }
-        string UserDescriptionHtml { get; set; }
         string Unit { get; set; }
         string Dimension { get; set; }
-        string CustomIdentifier { get; set; }
         bool? IsTemplate { get; set; }
-        bool IsExpired { get; set; }
         bool Optional { get; set; }
-        bool DefaultOptional { get; set; }
         double? Profit { get; set; }
         double SumQuantity { get; }
-        bool IsCalculationItemDescription { get; }
-        bool IsCalculationGroup { get; }
         ICalculationSettings CalculationSettings { get; set; }
         ICalculation Calculation { get; set; }
         IEnumerable<ICalculationItem> Items { get; }
@@ -39,10 +31,7 @@ namespace Qualeria.Calculation.Common.Interfaces
         int? Floor { get; set; }
         int? Counter { get; set; }
         XElement NumberDetailsStorage { get; set; }
-        IBuildingType BuildingType { get; set; }
         OriginType OriginType { get; set; }
-        string BuildingPartNumberForTemplates { get; set; }
-        string TradeNrForTemplates { get; set; }
         bool IsCarpenter { get; }
 
         void AddOutEdge(ICalculationEdge edge, bool triggerEvent = false);

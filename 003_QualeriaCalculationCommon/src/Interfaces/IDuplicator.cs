@@ -1,7 +1,3 @@
-using Qualeria.Calculation.Common.Fast.DTOs;
-using System;
-using System.Threading;
-
 namespace Qualeria.Calculation.Common.Interfaces
 {
     /// <summary>
@@ -9,11 +5,5 @@ namespace Qualeria.Calculation.Common.Interfaces
     /// </summary>
     public interface IDuplicator
     {
-        ICalculationEdge Copy(Guid sourceCalculationId, FastCalculation target, ICalculationEdge from, ICalculationItem parent, string newName,
-                              bool createGroupIfElementExist, bool submitChanges, bool respectStandardCopy, bool copyDocuments,
-                              bool isSourceCalculationItemTemplates, bool useCurrentMenuItem, bool refreshSourceEdges, CancellationToken ct,
-                              bool calculate, double? quantity, string quantityExpr);
-
-        ICalculationEdge Move(ICalculationEdge from, ICalculationItem newParent, ICalculationItem newChild);
     }
 }

@@ -1,12 +1,9 @@
-using System.Collections.Generic;
-
 namespace Qualeria.Calculation.Common.Interfaces
 {
     public interface IElement : ICalculationItemWithNumber, IHaveNS8360ID
     {
         double? UValue { get; set; }
         string FireClass { get; set; }
-        IEnumerable<IPost> Posts { get; }
         ICalculationEdge AddPost(IPost post, double quantity);
         void Remove(IPost post);
     }

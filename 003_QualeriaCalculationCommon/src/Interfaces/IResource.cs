@@ -11,8 +11,6 @@ namespace Qualeria.Calculation.Common.Interfaces
 
         string Code { get; set; }
 
-        IArticle Article { get; set; }
-
         double? DiscountPercentage { get; set; }
 
         bool IsSalary { get; }

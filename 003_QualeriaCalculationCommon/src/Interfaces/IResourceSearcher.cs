@@ -1,5 +1,3 @@
-using System;
-
 namespace Qualeria.Calculation.Common.Interfaces
 {
     /// <summary>
@@ -7,10 +5,5 @@ namespace Qualeria.Calculation.Common.Interfaces
     /// </summary>
     public interface IResourceSearcher
     {
-        IResource GetResource(ICalculation calculation, Guid resourceId, string ifcReference, double? precutLength);
-
-        IResource GetResourceByArticleNumber(ICalculation calculation, string articleNumber, string ifcReference, double? precutLength);
-
-        ICalculationItem GetResourceByCustomIdentifier(ICalculation calculation, string customIdentifier, string ifcReference, double? precutLength);
     }
 }
