@@ -23,12 +23,6 @@ namespace Qualeria.Calculation.Common.CalculationBuilder
             _position = 0;
             _parameters = new List<ParameterExpression>();
 
-            SkipWhiteSpace();
-            if (Peek() == '=')
-            {
-                _position++;
-            }
-
             Expression body = ParseSum();
             SkipWhiteSpace();
             if (_position < _formula.Length)

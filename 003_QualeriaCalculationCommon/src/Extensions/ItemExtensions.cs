@@ -63,7 +63,7 @@ namespace Qualeria.Calculation.Common.Extensions
         /// </summary>
         public static bool CanRoundUp(this IResource resource)
         {
-            return resource != null && !resource.IsSalary && !IsPercentageKind(resource) && !IsPercentageTimeKind(resource) && !resource.IsSubContractor();
+            return !resource.IsSalary && !IsPercentageKind(resource) && !IsPercentageTimeKind(resource) && !resource.IsSubContractor();
         }
 
         /// <summary>
@@ -196,11 +196,6 @@ namespace Qualeria.Calculation.Common.Extensions
         public static double GetRate(this ICalculationEdge edge)
         {
             return edge.Target?.Rate ?? 0;
-        }
-
-        public static void SetRate(this ICalculationEdge edge, double rate)
-        {
-            edge.Target.Rate = rate;
         }
 
         /// <summary>

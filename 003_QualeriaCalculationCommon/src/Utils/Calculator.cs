@@ -19,7 +19,6 @@
 using Qualeria.Calculation.Common.CalculationBuilder;
 using Qualeria.Calculation.Common.Extensions;
 using Qualeria.Calculation.Common.Interfaces;
-using Qualeria.Calculation.Common.Markup;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -74,21 +73,6 @@ namespace Qualeria.Calculation.Common.Utils
             };
         }
 
-        public ICalculationSettings CalculationSettings { get; set; }
-
-        /// <summary>
-        /// The profit percentage of an item: from the markup item in advanced mode, else the simple one.
-        /// </summary>
-        public double GetProfit(ICalculationItem item, MarkupItem markupItem)
-        {
-            return markupItem != null ? item.ProfitPercentageAdvanced(markupItem) : item.ProfitPercentageSimple();
-        }
-
-        public double ProfitPercentage(ICalculationEdge edge)
-        {
-            return edge.ProfitPercentage();
-        }
-
         public static bool IsDanishUser => CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "da";
 
         public static bool IsNotEqual(double a, double b)
@@ -110,7 +94,7 @@ namespace Qualeria.Calculation.Common.Utils
         /// </summary>
         public static bool IsConnectedToCarpenter(ICalculationEdge edge)
         {
-            var post = edge?.Source.IsPost() == true ? edge.Source : edge?.Target.IsPost() == true ? edge.Target : null;
+            var post = edge.Source.IsPost() ? edge.Source : edge.Target.IsPost() ? edge.Target : null;
             if (post == null)
             {
                 return false;
@@ -140,9 +124,9 @@ namespace Qualeria.Calculation.Common.Utils
         /// <summary>
         /// Calculates the whole tree of a root.
         /// </summary>
-        public static void Calculate(ICalculationRoot root, ICalculationSettings settings, bool isCalculationItemTemplates = false)
+        public static void Calculate(ICalculationRoot root, ICalculationSettings settings)
         {
-            Calculate(root, root, settings, !isCalculationItemTemplates);
+            Calculate(root, root, settings, true);
         }
 
         /// <summary>

@@ -126,16 +126,6 @@ namespace Qualeria.Calculation.Common.Utils
         }
 
         /// <summary>
-        /// Gives the number part of the given menu type of a calculation item, or INVALID_POSTNUMBER_PART when the item has no number
-        /// </summary>
-        public static string GetPostNumberPartValueFromCalcItem(ICalculationItem item, ZenvoriaMenuItemTypes type)
-        {
-            if (item is IHaveNumber numberItem)
-                return GetPostNumberPartValue(numberItem, type);
-            return INVALID_POSTNUMBER_PART;
-        }
-
-        /// <summary>
         /// Sets one part of the number details: an existing part gets the new code, a missing part is added when the format has its type.
         /// The parts get the positions of the format. Returns the number formatted by the format.
         /// </summary>
@@ -180,7 +170,7 @@ namespace Qualeria.Calculation.Common.Utils
             {
                 // The parts before the series part make the prefix the series counts within
                 var prefixTypes = format.Parts.TakeWhile(p => p.Type != NumberFormatType.Series).Select(p => p.Type).ToList();
-                var numbers = (siblings ?? Enumerable.Empty<ICalculationItem>())
+                var numbers = siblings
                     .OfType<IHaveNumber>()
                     .Where(s => s != item && s.NumberDetails != null && prefixTypes.All(t => GetPostNumberPartValue(s, t, true) == GetPostNumberPartValue(item, t, true)))
                     .Select(s => GetPostNumberPart(s, NumberFormatType.Series)?.CodeInt ?? 0);
@@ -207,35 +197,6 @@ namespace Qualeria.Calculation.Common.Utils
             if (!string.IsNullOrEmpty(chapterCode))
                 SetPostNumberPart(post, NumberFormatType.Chapter, chapterCode, calculation.NumberFormat);
             return SetNumberSeriesPartForPost(calculation, calculation.NumberFormat, post, level1Number, level2Number, level3Number, series, siblings, useExistingCounter, setNumber);
-        }
-
-        /// <summary>
-        /// Numbers a post inside an element: it takes the element's level parts, the element's series as its element part and the next
-        /// series among the element's posts
-        /// </summary>
-        public static void SetPostInElementNumber(IRoot root, ICalculationItemWithNumber parent, IPost post, string chapterCode, bool setNumber)
-        {
-            ICalculation calculation = root.Calculation;
-            foreach (NumberPart part in parent.NumberDetails?.Parts ?? Enumerable.Empty<NumberPart>())
-            {
-                if (part.Type != NumberFormatType.Series)
-                    SetPostNumberPart(post, part.Type, part.Code, calculation.NumberFormat);
-            }
-            if (!string.IsNullOrEmpty(chapterCode))
-                SetPostNumberPart(post, NumberFormatType.Chapter, chapterCode, calculation.NumberFormat);
-            SetNumberSeriesPartForPost(calculation, calculation.NumberFormat, post, parent.Level1Number, parent.Level2Number, parent.Level3Number, GetPostNumberPartValue(parent, NumberFormatType.Series), parent.OutEdges.Select(e => e.Target), false, setNumber);
-        }
-
-        /// <summary>
-        /// Numbers an item from its level numbers and place: posts by the calculation's number format, elements by the element format
-        /// </summary>
-        public static void SetNumber(ICalculation calculation, IRoot root, NumberFormat format, ICalculationItemWithNumber parent, ICalculationItemWithNumber item, string level1Number, string level2Number, string placeNumber)
-        {
-            if (!string.IsNullOrEmpty(placeNumber))
-                SetPostNumberPart(item, NumberFormatType.Place, placeNumber, format);
-            IEnumerable<ICalculationItem> siblings = ((ICalculationItem)parent ?? root).OutEdges.Select(e => e.Target);
-            string series = parent != null ? GetPostNumberPartValue(parent, NumberFormatType.Series) : "0";
-            SetNumberSeriesPartForPost(calculation, format, item, level1Number, level2Number, null, series, siblings, false, true);
         }
 
         private static void SetLevelPart(IHaveNumber item, ZenvoriaMenuItemTypes levelType, string value, NumberFormat format)
