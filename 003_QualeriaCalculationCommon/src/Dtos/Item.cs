@@ -718,18 +718,6 @@ namespace Qualeria.Calculation.Common.Dtos
             set => _itemSubType = value;
         }
 
-        public string DescriptionHtml { get; set; }
-
-        public string UserDescriptionHtml { get; set; }
-
-        public bool IsExpired { get; set; }
-
-        [JsonIgnore]
-        public bool IsCalculationItemDescription => ItemType == 'D';
-
-        [JsonIgnore]
-        public bool IsCalculationGroup => ItemType == 'G';
-
         [JsonIgnore]
         public ICalculation Calculation { get; set; }
 
@@ -745,13 +733,7 @@ namespace Qualeria.Calculation.Common.Dtos
 
         public XElement NumberDetailsStorage { get; set; }
 
-        public IBuildingType BuildingType { get; set; }
-
         public OriginType OriginType { get; set; }
-
-        public string BuildingPartNumberForTemplates { get; set; }
-
-        public string TradeNrForTemplates { get; set; }
 
         [JsonIgnore]
         public bool IsCarpenter { get; }

@@ -65,9 +65,6 @@ namespace Qualeria.Calculation.Common.Dtos
         public Guid? ArticleID { get; set; }
 
         [JsonIgnore]
-        public IArticle Article { get; set; }
-
-        [JsonIgnore]
         public double ConsumptionCalculated => ItemExtensions.GetConsumptionCalculated(this);
 
         public double? QuantityToOrder { get; set; }
