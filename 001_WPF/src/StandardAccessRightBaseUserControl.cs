@@ -12,13 +12,14 @@ using System.ComponentModel;
 using System.Windows;
 using Qualeria.Utilities;
 using Qualeria.Utilities.Interfaces;
+using System.Runtime.CompilerServices;
 
 namespace WPF
 {
     /// <summary>
     /// Base user control for CRUD User Controls.
     /// </summary>
-    public class StandardAccessRightBaseUserControl : UserControl, IAccessRightControl, INotifyPropertyChanged
+    public class StandardAccessRightBaseUserControl : UserControl, IAccessRightControl, INotifyPropertyChanged, INotifyPropertyChanging
     {
         /// <summary>
         /// The change callback runs whenever the effective value changes, so a binding or style
@@ -154,11 +155,30 @@ namespace WPF
         #region INotify Implementation
 
         public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void SendPropertyChanged(string propertyName)
+        /// <summary>
+        /// CallerMemberName lets a property setter call this without an argument and pass its own
+        /// name.
+        /// </summary>
+        protected void SendPropertyChanged([CallerMemberName] string propertyName = null)
         {
             if (PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        public event PropertyChangingEventHandler PropertyChanging;
+
+        protected void SendPropertyChanging(string propertyName)
+        {
+            if (PropertyChanging != null)
+                PropertyChanging(this, new PropertyChangingEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// An empty name conventionally stands for the whole object.
+        /// </summary>
+        protected void SendPropertyChanging()
+        {
+            SendPropertyChanging(string.Empty);
         }
         #endregion
     }
