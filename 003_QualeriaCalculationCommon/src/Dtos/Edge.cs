@@ -229,11 +229,6 @@ namespace Qualeria.Calculation.Common.Dtos
             }
         }
 
-        public void RefreshRate()
-        {
-            RaisePropertyChanged(() => Rate);
-        }
-
         public double FullCost
         {
             get => _fullCost;
