@@ -128,7 +128,7 @@ namespace WPF
             }
         }
 
-        private double _prevExpandedWidth;
+        private double _prevExpandedWidth = _defaultContentWidth;
 
         private void GridSplitter_OnDragDelta(object sender, DragDeltaEventArgs e)
         {
@@ -200,7 +200,7 @@ namespace WPF
             // Before the state changes, the current width is saved as the width to restore. A
             // finite defaultWidth above 240 overrides it, so SetIsExpanded(true, 300) on an
             // expanded aside sets the column to 300, while a value of 200 keeps ActualWidth.
-            if (IsExpanded)
+            if (IsExpanded || (defaultWidth.HasValue && defaultWidth > _defaultContentWidth && !double.IsNaN(defaultWidth.Value) && !double.IsInfinity(defaultWidth.Value)))
             {
                 _prevExpandedWidth = defaultWidth.HasValue && defaultWidth > _defaultContentWidth && !double.IsNaN(defaultWidth.Value) && !double.IsInfinity(defaultWidth.Value)
                     ? defaultWidth.Value
