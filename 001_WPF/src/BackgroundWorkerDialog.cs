@@ -51,11 +51,14 @@ namespace WPF
             _busyCursor = new BusyCursor();
             // DispatcherInactive fires once the dispatcher queue is empty, so it is raised after
             // the queued action has run; _finished then stops UnHide from reopening the window.
-            dispatcherUsed.Hooks.DispatcherInactive += (a, b) =>
+            EventHandler onInactive = null;
+            onInactive = (a, b) =>
                 {
+                    dispatcherUsed.Hooks.DispatcherInactive -= onInactive;
                     _dialog.Close();
                     _finished = true;
                 };
+            dispatcherUsed.Hooks.DispatcherInactive += onInactive;
             dispatcherUsed.BeginInvoke(backgroundTask);
         }
 
