@@ -85,8 +85,8 @@ namespace WPF
     /// </summary>
     private void BindableRichTextBox_PreviewDrop(object sender, DragEventArgs e)
     {
-            Point pt = Mouse.GetPosition(Document);
-            TextPointer caretPointer = ScreenPointToTextPointer(Document, pt);
+            Point pt = PointToScreen(e.GetPosition(this));
+            TextPointer caretPointer = ScreenPointToTextPointer(Document ?? base.Document, pt);
             this.Selection.Select(caretPointer, caretPointer.GetNextInsertionPosition(LogicalDirection.Forward));
 
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
@@ -141,7 +141,11 @@ namespace WPF
     }
     public BindableRichTextBox(FlowDocument document)
       :base(document)
-    { }
+    {
+            AllowDrop = true;
+            Loaded += BindableRichTextBox_Loaded;
+            Unloaded += BindableRichTextBox_Unloaded;
+    }
 
     protected override void OnInitialized(EventArgs e)
     {
@@ -387,7 +391,7 @@ namespace WPF
       var textProvider = provider.GetPattern(PatternInterface.Text)
                                   as System.Windows.Automation.Provider.ITextProvider;
       var range = textProvider.RangeFromPoint(screenPoint);
-      range.MoveEndpointByUnit(System.Windows.Automation.Text.TextPatternRangeEndpoint.Start, System.Windows.Automation.Text.TextUnit.Document, 1);
+      range.MoveEndpointByUnit(System.Windows.Automation.Text.TextPatternRangeEndpoint.Start, System.Windows.Automation.Text.TextUnit.Document, -1);
       int characterIndex = range.GetText(int.MaxValue).Length;
 
       // Convert the point to a TextPointer and insert the caret.
