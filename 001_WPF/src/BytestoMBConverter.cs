@@ -47,7 +47,8 @@ namespace WPF
 			if (value is int)
 			{
 				var intValue = (int)value;
-				return intValue * MB;
+				var bytes = (long)intValue * MB;
+				return bytes >= int.MinValue && bytes <= int.MaxValue ? (object)(int)bytes : bytes;
 			}
 			else if (value is long)
 			{
@@ -56,7 +57,8 @@ namespace WPF
 			}
 			else if (int.TryParse(value.ToString(), NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out int intValue))
 			{
-				return intValue * MB;
+				var bytes = (long)intValue * MB;
+				return bytes >= int.MinValue && bytes <= int.MaxValue ? (object)(int)bytes : bytes;
 			}
 			else if (long.TryParse(value.ToString(), NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out long longValue))
 			{
