@@ -515,8 +515,7 @@ namespace WPF
         }
 
         /// <summary>
-        /// Parses with the current culture but writes invariant-culture text; text that doesn't
-        /// parse reads as 0.
+        /// Parses and writes text in the current culture; text that doesn't parse reads as 0.
         /// </summary>
         public double ReturnedValueAsDouble
         {
@@ -527,7 +526,7 @@ namespace WPF
             }
             set
             {
-                _inputField.Text = value.ToString(CultureInfo.InvariantCulture);
+                _inputField.Text = value.ToString(CultureInfo.CurrentCulture);
             }
         }
         /// <summary>
@@ -1122,7 +1121,7 @@ namespace WPF
             }
 
             // Whitespace counts as text here; only a zero-length field is refused.
-            if (CheckText && _inputField.Text.Length < 1)
+            if (CheckText && _inputField.Text.Length < 1 && !(_type == DialogType.InputDouble && AllowNullValue))
             {
                 ShowInformationDialog(Owner, LocalizationResourceFactory.Get("Common_Information"), LocalizationResourceFactory.Get("YouMustEnterAText"));
                 return;
