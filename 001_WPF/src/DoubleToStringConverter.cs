@@ -75,7 +75,7 @@ namespace WPF
             if (string.IsNullOrWhiteSpace((string)value))
             {
                 if (IsNotNull)
-                    return 0;
+                    return 0.0;
                 return null;
             }
 
