@@ -137,9 +137,9 @@ namespace WPF
 
             try
             {
-                // Without an owner the calling thread's dispatcher is used, so the CheckAccess
-                // test below passes and the window is built on the calling thread.
-                var dispatcher = owner != null ? owner.Dispatcher : Dispatcher.CurrentDispatcher;
+                // Without an owner the application's dispatcher is used when there is one, else the
+                // calling thread's, so the window is always built on a UI thread.
+                var dispatcher = owner != null ? owner.Dispatcher : (Application.Current != null ? Application.Current.Dispatcher : Dispatcher.CurrentDispatcher);
                 Action @todo = () =>
                               {
                                   var dlg = new ErrorDialog();
