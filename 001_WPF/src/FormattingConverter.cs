@@ -23,7 +23,7 @@ namespace WPF
                     return string.Format(culture, format, value);
                 }
             }
-            return value.ToString();
+            return value != null ? value.ToString() : string.Empty;
         }
 
         public override object ConvertBack(object value,  Type targetType, object parameter, CultureInfo culture)
