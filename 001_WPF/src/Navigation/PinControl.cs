@@ -22,6 +22,7 @@ namespace WPF.Navigation
         private FrameworkElement _nav;
         private Popup _popupContent;
         private ContentControl _pinedContent;
+        private Window _window;
 
         public static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title", typeof(string), typeof(PinControl));
         public string Title
@@ -33,6 +34,35 @@ namespace WPF.Navigation
         static PinControl()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(PinControl), new FrameworkPropertyMetadata(typeof(PinControl)));
+        }
+
+        public PinControl()
+        {
+            Loaded += (s, e) => AttachWindow();
+            Unloaded += (s, e) => DetachWindow();
+        }
+
+        private void AttachWindow()
+        {
+            DetachWindow();
+            _window = UIHelper.FindVisualParent<Window>(this);
+            if (_window != null)
+            {
+                _window.SizeChanged += CloseNav;
+                _window.LocationChanged += CloseNav;
+                _window.Deactivated += CloseNav;
+            }
+        }
+
+        private void DetachWindow()
+        {
+            if (_window != null)
+            {
+                _window.SizeChanged -= CloseNav;
+                _window.LocationChanged -= CloseNav;
+                _window.Deactivated -= CloseNav;
+                _window = null;
+            }
         }
 
         public override void OnApplyTemplate()
@@ -62,13 +92,7 @@ namespace WPF.Navigation
                 _popupContent.MouseLeave += ElementOnMouseLeave;
             }
 
-            var window = UIHelper.FindVisualParent<Window>(this);
-            if (window != null)
-            {
-                window.SizeChanged += CloseNav;
-                window.LocationChanged += CloseNav;
-                window.Deactivated += CloseNav;
-            }
+            AttachWindow();
         }
 
         private void UpdateTabVisualParent(bool isPined)
