@@ -39,7 +39,7 @@ namespace WPF
 
 				if (value2.HasValue)
 				{
-					return value2.Value == 0;
+					return (value2.Value == 0) != Invert;
 				}
 			}
 
