@@ -84,7 +84,20 @@ namespace WPF
                     _typeSet = true;
 
                     SetDefaultMinMaxIfOutOfBounds(_typeCode);
+                    ValidationRule oldRule = _validationRule;
                     _validationRule = UpdateValidationRule(_typeCode, _validationRule);
+
+                    if (IsLoaded && !ReferenceEquals(oldRule, _validationRule))
+                    {
+                        Binding binding = BindingOperations.GetBinding(this, TextProperty);
+                        if (!(binding is null) && !(binding.ValidationRules is null))
+                        {
+                            if (!(oldRule is null))
+                                binding.ValidationRules.Remove(oldRule);
+                            if (!(_validationRule is null) && !binding.ValidationRules.Contains(_validationRule))
+                                binding.ValidationRules.Add(_validationRule);
+                        }
+                    }
                 }
             }
         }
@@ -141,6 +154,8 @@ namespace WPF
             {
                 OverrideCultureInfo = CultureInfo.CurrentCulture;
             }
+
+            _validationRule = UpdateValidationRule(NumberType, _validationRule);
 
             DependencyPropertyDescriptor descriptor = DependencyPropertyDescriptor.FromName(NotifyObject.GetPropertyName(() => Text), typeof(TextBox), typeof(TextBox));
 
