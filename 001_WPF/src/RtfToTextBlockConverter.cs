@@ -46,7 +46,7 @@ namespace WPF
             if (values[0] == null || values[0].ToString() == string.Empty)
                 return new TextBlock();
             string xaml = null;
-            double width = System.Convert.ToDouble(values[1]);
+            double width = values[1] == DependencyProperty.UnsetValue ? double.NaN : System.Convert.ToDouble(values[1]);
             TextBlock doc = null;
             if (values.Length == 3 && values[2] is Guid)
             {
