@@ -50,6 +50,11 @@ namespace WPF
         }
         private static void SetHandlers(UIElement targetElement)
         {
+            targetElement.RemoveHandler(UIElement.PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(SelectivelyIgnoreMouseButton));
+            targetElement.RemoveHandler(UIElement.GotKeyboardFocusEvent, new RoutedEventHandler(SelectTextBoxContents));
+            targetElement.RemoveHandler(Control.MouseDoubleClickEvent, new RoutedEventHandler(SelectTextBoxContents));
+            if (!GetHasClickSelection(targetElement))
+                return;
             // Passing true makes the handlers run even when the control's own inner parts have
             // already handled the event.
             targetElement.AddHandler(UIElement.PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(SelectivelyIgnoreMouseButton), true);
