@@ -43,7 +43,7 @@ namespace WPF
         /// Public so callers can release icon handles from these helpers, because an Icon made with
         /// Icon.FromHandle does not own its handle.
         /// </summary>
-        [DllImport("Shell32.dll")]
+        [DllImport("User32.dll")]
         public static extern int DestroyIcon(IntPtr hIcon);
 
         /// <summary>
@@ -527,7 +527,10 @@ namespace WPF
             // Chains the registry lookup and the frame conversion. It returns null when the name
             // has no extension, because FileNameToIcon then gives null and the frame list is
             // empty.
-            return IconToBitmapFrames(FileNameToIcon(fileName)).FirstOrDefault();
+            using (Icon icon = FileNameToIcon(fileName))
+            {
+                return IconToBitmapFrames(icon).FirstOrDefault();
+            }
         }
 
         /// <summary>
@@ -542,6 +545,7 @@ namespace WPF
             {
                 MemoryStream iconStream = new MemoryStream();
                 icon.Save(iconStream);
+                iconStream.Position = 0;
                 var decoder = new IconBitmapDecoder(iconStream, BitmapCreateOptions.None, BitmapCacheOption.Default);
                 return decoder.Frames;
             }
@@ -601,17 +605,22 @@ namespace WPF
             if (subKey != null)
             {
                 // Get the sub key that references to the sub key that contains info about this extension
-                string ext = subKey.GetValue("").ToString();
-                subKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(ext);
+                string ext = Convert.ToString(subKey.GetValue(""));
+                subKey.Dispose();
+                subKey = string.IsNullOrEmpty(ext) ? null : Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(ext);
                 if (subKey != null)
                 {
                     // Open the sub key that contains association to the icon
+                    Microsoft.Win32.RegistryKey typeKey = subKey;
                     subKey = subKey.OpenSubKey("DefaultIcon");
+                    typeKey.Dispose();
                     if (subKey != null)
                     {
                         // Extract icon reference to be passed down into the API call
 
-                        string[] strIconPath = subKey.GetValue("").ToString().Split(new[] { ',' });
+                        object iconValue = subKey.GetValue("");
+                        subKey.Dispose();
+                        string[] strIconPath = iconValue.ToString().Split(new[] { ',' });
                         int iIconIndex = 0;
 
                         // Check for multiple values
@@ -633,7 +642,9 @@ namespace WPF
                         if (hIcon != IntPtr.Zero)
                         // If non-zero then return icon associated with the file
                         {
-                            return Icon.FromHandle(hIcon);
+                            Icon icon = (Icon)Icon.FromHandle(hIcon).Clone();
+                            DestroyIcon(hIcon);
+                            return icon;
                         }
                     }
                 }
