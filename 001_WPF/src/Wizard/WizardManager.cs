@@ -164,6 +164,8 @@ namespace WPF.Wizard
                     History.Add(value);
                 }
 
+                if (_activePage != null && _activePage != value)
+                    _activePage.IsActive = false;
                 _activePage = value;
                 _activePage.IsActive = true;
 
