@@ -20,7 +20,7 @@ namespace WPF
 		private bool _isDisposing;
 		/// <summary>
 		/// The angle below which the dot count grows next; it steps from 270 to 180 to 90 as the
-		/// angle falls.
+		/// angle falls, then 0 until the next turn begins.
 		/// </summary>
 		private double _nextAngleChange = 270;
 
@@ -94,7 +94,13 @@ namespace WPF
 				else if (_nextAngleChange >= 90)
 				{
 					Text = string.Format("{0}...", _baseText);
+					_nextAngleChange = 0;
 				}
+			}
+			else if (e.Property == CurrentAngleProperty && Mode == ProgressMode.Busy && _nextAngleChange < 90 && CurrentAngle >= 270)
+			{
+				Text = _baseText;
+				_nextAngleChange = 270;
 			}
 		}
 
