@@ -26,12 +26,13 @@ namespace Qualeria.Calculation.Api
         public Tuple<Entities, LoginResult> Login(string server, string database, string userName, string password)
         {
             string message=null;
+            Entities ctx = null;
 
             try
             {
                 bool integratedSecurity;
                 var connectionStringBuilder = GetConnectionStringBuilder(server, database, userName, password, out integratedSecurity);
-                var ctx = new Entities(connectionStringBuilder.ConnectionString);
+                ctx = new Entities(connectionStringBuilder.ConnectionString);
                 ctx.Configuration.AutoDetectChangesEnabled = false;
                 ctx.Configuration.LazyLoadingEnabled = true;
                 ctx.Configuration.ProxyCreationEnabled = true;
@@ -52,6 +53,7 @@ namespace Qualeria.Calculation.Api
 
                 if (user == null)
                 {
+                    ctx.Dispose();
                     return new Tuple<Entities, LoginResult>(null, new LoginResult(false, "Invalid user", Enumerable.Empty<AuthenticationInfo>()));
                 }
 
@@ -73,6 +75,7 @@ namespace Qualeria.Calculation.Api
             }
             catch (Exception ex)
             {
+                ctx?.Dispose();
                 message = ex.Message;
             }
 
