@@ -11,15 +11,21 @@ namespace Qualeria.Calculation.Common
         public int Compare(ICalculationEdge x, ICalculationEdge y)
         {
             // Handle null or invalid edges first
-            if (x == null || y == null || x.Target == null || y.Target == null || x.Source == null || y.Source == null)
+            bool xInvalid = x == null || x.Target == null || x.Source == null;
+            bool yInvalid = y == null || y.Target == null || y.Source == null;
+            if (xInvalid || yInvalid)
             {
-                return 1; // Treat invalid edges as the lowest priority
+                return xInvalid == yInvalid ? 0 : (xInvalid ? 1 : -1); // Treat invalid edges as the lowest priority
             }
 
             // Prioritize resource edges (ItemType 'R') to the end
             if (x.Target.ItemType == 'R' && y.Target.ItemType != 'R')
             {
                 return 1;
+            }
+            if (x.Target.ItemType != 'R' && y.Target.ItemType == 'R')
+            {
+                return -1;
             }
             if (x.Target.ItemType == 'R' && y.Target.ItemType == 'R')
             {
@@ -55,11 +61,11 @@ namespace Qualeria.Calculation.Common
                 {
                     return xNumber.Dimension.CompareTo(yNumber.Dimension);
                 }
-                if (xNumber.Dimension == null && yNumber.Dimension == null)
+                if ((xNumber == null || xNumber.Dimension == null) && (yNumber == null || yNumber.Dimension == null))
                 {
                     return Compare(xNumber, yNumber);
                 }
-                if (xNumber != null && yNumber == null || (xNumber.Dimension != null && yNumber.Dimension == null))
+                if (xNumber != null && xNumber.Dimension != null)
                 {
                     return -1;
                 }
@@ -80,6 +86,10 @@ namespace Qualeria.Calculation.Common
                 {
                     return -1;
                 }
+                else if (xNumber == null && yNumber == null)
+                {
+                    return 0;
+                }
                 else
                 {
                     return 1;
@@ -93,11 +103,11 @@ namespace Qualeria.Calculation.Common
                 {
                     return xNumber.Code.CompareTo(yNumber.Code);
                 }
-                else if (xNumber.Code == null && yNumber.Code == null)
+                else if ((xNumber == null || xNumber.Code == null) && (yNumber == null || yNumber.Code == null))
                 {
                     return Compare(xNumber, yNumber);
                 }
-                else if (xNumber != null && yNumber == null || (xNumber.Code != null && yNumber.Code == null))
+                else if (xNumber != null && xNumber.Code != null)
                 {
                     return -1;
                 }
