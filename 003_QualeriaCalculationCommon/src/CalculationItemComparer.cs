@@ -79,6 +79,11 @@ namespace Qualeria.Calculation.Common
             {
                 result = -1;
             }
+            // X item has more parts than Y
+            else if (result == 0 && x.NumberDetails.Parts.Count > y.NumberDetails.Parts.Count)
+            {
+                result = 1;
+            }
 
             return result;
         }
