@@ -393,6 +393,11 @@ namespace Qualeria.Calculation.Common
 
             var target = CreateTargetItem(item, allItems, docs, links, nobbLinks, tags, settings);
 
+            if (target == null)
+            {
+                return null;
+            }
+
             if (source.OutEdges.Any(e => e.ID == item.ID))
             {
                 //try to add an edge that already exist - might happen - do nothing, just return null
