@@ -10,14 +10,21 @@ namespace Qualeria.Calculation.Common.Comparers
     {
         public int Compare(ICalculationEdge x, ICalculationEdge y)
         {
-            if (x == null || y == null || x.Target == null || y.Target == null || x.Source == null || y.Source == null)
+            var xInvalid = x == null || x.Target == null || x.Source == null;
+            var yInvalid = y == null || y.Target == null || y.Source == null;
+            if (xInvalid || yInvalid)
             {
-                return 1;
+                return xInvalid == yInvalid ? 0 : (xInvalid ? 1 : -1);
             }
 
             if (x.Target.ItemType == 'R' && y.Target.ItemType != 'R')
             {
                 return 1;
+            }
+
+            if (x.Target.ItemType != 'R' && y.Target.ItemType == 'R')
+            {
+                return -1;
             }
 
             if (x.Target.ItemType == 'R' && y.Target.ItemType == 'R')
@@ -52,12 +59,12 @@ namespace Qualeria.Calculation.Common.Comparers
                     return xItem.Dimension.CompareTo(yItem.Dimension);
                 }
 
-                if (xItem.Dimension == null && yItem.Dimension == null)
+                if ((xItem == null || xItem.Dimension == null) && (yItem == null || yItem.Dimension == null))
                 {
                     return Compare(xItem, yItem);
                 }
 
-                if ((xItem != null && yItem == null) || xItem.Dimension != null && yItem.Dimension == null)
+                if ((xItem != null && yItem == null) || xItem != null && xItem.Dimension != null && (yItem == null || yItem.Dimension == null))
                 {
                     return -1;
                 }
@@ -75,6 +82,11 @@ namespace Qualeria.Calculation.Common.Comparers
                 if (xItem != null && yItem == null)
                 {
                     return -1;
+                }
+
+                if (xItem == null && yItem == null)
+                {
+                    return 0;
                 }
 
                 return 1;
