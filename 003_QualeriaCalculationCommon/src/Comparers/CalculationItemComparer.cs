@@ -10,7 +10,7 @@ namespace Qualeria.Calculation.Common.Comparers
     {
         public int Compare(ICalculationItemWithNumber x, ICalculationItemWithNumber y)
         {
-            return CompareItems(x, y);
+            return CompareItems(x, y).CompareTo(CompareItems(y, x));
         }
 
         private int CompareItems(ICalculationItemWithNumber x, ICalculationItemWithNumber y)
