@@ -463,9 +463,9 @@ namespace Qualeria.Calculation.Common
                         process = "0";
 
                     if (number.Length > 0)
-                        number = number + string.Format(".{0:D2}", process);
+                        number = number + string.Format(".{0}", PadLegacyPart(process, 2));
                     else
-                        number = string.Format("{0:D2}", process);
+                        number = string.Format("{0}", PadLegacyPart(process, 2));
                 }
                 else if (part.Type == NumberFormatType.Trade)
                 {
@@ -477,9 +477,9 @@ namespace Qualeria.Calculation.Common
                 else if (part.Type == NumberFormatType.BuildingPart)
                 {
                     if (number.Length > 0)
-                        number = number + string.Format(".{0:D2}", buildingPartNumber ?? "0");
+                        number = number + string.Format(".{0}", PadLegacyPart(buildingPartNumber ?? "0", 2));
                     else
-                        number = string.Format("{0:D2}", buildingPartNumber ?? "0");
+                        number = string.Format("{0}", PadLegacyPart(buildingPartNumber ?? "0", 2));
                 }
                 else if (part.Type == NumberFormatType.Floor)
                 {
@@ -503,9 +503,9 @@ namespace Qualeria.Calculation.Common
                         groupNumber = "0";
 
                     if (number.Length > 0)
-                        number = number + string.Format(".{0:D3}", groupNumber);
+                        number = number + string.Format(".{0}", PadLegacyPart(groupNumber, 3));
                     else
-                        number = string.Format("{0:D3}", groupNumber);
+                        number = string.Format("{0}", PadLegacyPart(groupNumber, 3));
                 }
                 else if (part.Type == NumberFormatType.Series || part.Type == NumberFormatType.SubSeries)
                 {
@@ -535,9 +535,9 @@ namespace Qualeria.Calculation.Common
                     if (part.IsNumeric)
                     {
                         if (number.Length > 0)
-                            number = number + string.Format(".{0:D2}", level1);
+                            number = number + string.Format(".{0}", PadLegacyPart(level1, 2));
                         else
-                            number = string.Format("{0:D2}", level1);
+                            number = string.Format("{0}", PadLegacyPart(level1, 2));
                     }
                     else
                     {
@@ -554,9 +554,9 @@ namespace Qualeria.Calculation.Common
                     if (part.IsNumeric)
                     {
                         if (number.Length > 0)
-                            number = number + string.Format(".{0:D3}", level2);
+                            number = number + string.Format(".{0}", PadLegacyPart(level2, 3));
                         else
-                            number = string.Format("{0:D3}", level2);
+                            number = string.Format("{0}", PadLegacyPart(level2, 3));
                     }
                     else
                     {
@@ -580,7 +580,12 @@ namespace Qualeria.Calculation.Common
                 floor = 0;
 
             element.Counter = Calculation.Elements.Any(el => el.ID != element.ID && ((IHaveNumber)el).BuildingPartNumber == ((IHaveNumber)element).BuildingPartNumber) ? Calculation.Elements.Where(el => el.ID != element.ID && ((IHaveNumber)el).BuildingPartNumber == ((IHaveNumber)element).BuildingPartNumber).Max(el => el.Counter.GetValueOrDefault()) + 1 : 1;
-            ((IHaveNumber)element).Number = string.Format("{0:D2}.{1:D2}.{2:D3}", floor, buildingPart, element.Counter);
+            ((IHaveNumber)element).Number = string.Format("{0:D2}.{1}.{2:D3}", floor, PadLegacyPart(buildingPart, 2), element.Counter);
+        }
+
+        private static string PadLegacyPart(string value, int length)
+        {
+            return value != null ? value.PadLeft(length, '0') : null;
         }
 
         public void SetGroupNumberLegacy(int floor, ICalculationItemGroup group)
@@ -591,7 +596,7 @@ namespace Qualeria.Calculation.Common
                 floor = 0;
 
             group.Counter = Calculation.Items.Where(el => el.ID != group.ID && ((IHaveNumber)el).BuildingPartNumber == bpNo && el.ItemType == 'G').Any() ? Calculation.Items.Where(el => el.ID != group.ID && ((IHaveNumber)el).BuildingPartNumber == bpNo && el.ItemType == 'G').Max(el => el.Counter.GetValueOrDefault()) + 1 : 1;
-            group.Number = string.Format("{0:D2}.{1:D2}.{2:D3}", floor, bpNo, group.Counter);
+            group.Number = string.Format("{0:D2}.{1}.{2:D3}", floor, PadLegacyPart(bpNo, 2), group.Counter);
         }
 
         public static string GetPostNumberPartValueLegacy(ICalculationItem item, ZenvoriaMenuItemTypes type, bool trimZeros = false)
@@ -686,26 +691,25 @@ namespace Qualeria.Calculation.Common
 
                 if (pos <= parts.Length)
                 {
-                    for (int i = 0; i < parts.Length; i++)
+                    for (int i = 0; i < Math.Max(parts.Length, pos + 1); i++)
                     {
-                        string p = parts[i];
+                        string p = i < parts.Length ? parts[i] : value;
 
                         if (pos == i)
+                        {
                             p = value;
+
+                            if (part.IsNumeric)
+                                p = string.Format(i == 0 ? "{0:D2}" : "{0:D3}", int.Parse(p));
+                        }
 
                         if (string.IsNullOrEmpty(number))
                         {
-                            if (part.IsNumeric)
-                                number = string.Format("{0:D2}", int.Parse(p));
-                            else
-                                number = string.Format("{0}", p);
+                            number = string.Format("{0}", p);
                         }
                         else
                         {
-                            if (part.IsNumeric)
-                                number = string.Format("{0}.{1:D3}", number, int.Parse(p));
-                            else
-                                number = string.Format("{0}.{1}", number, p);
+                            number = string.Format("{0}.{1}", number, p);
                         }
                     }
                 }
