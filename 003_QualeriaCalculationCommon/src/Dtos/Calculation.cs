@@ -143,6 +143,8 @@ namespace Qualeria.Calculation.Common.Dtos
             get => _settings;
             set
             {
+                if (_settings != null)
+                    _settings.PropertyChanged -= Calculation_PropertyChanged;
                 _settings = value;
                 if (value != null)
                 {
@@ -234,30 +236,35 @@ namespace Qualeria.Calculation.Common.Dtos
 
             // Stops each Rate assignment below from triggering its own recalculation through
             // Item_PropertyChanged.
+            var wasAutoCalculate = AutoCalculate;
             AutoCalculate = false;
 
-            var advMode = CalculationSettings.ProfitsAdvancedModeIsEnabled;
-            
-            // Override flag true with advanced mode on keeps the resource's rate; override true
-            // with advanced mode off, or override false, sets it to newSalary.
-            foreach (var resource in salaryResources)
+            try
             {
-                if (resource.OverrideAdvancedProfitRate)
+                var advMode = CalculationSettings.ProfitsAdvancedModeIsEnabled;
+
+                // Override flag true with advanced mode on keeps the resource's rate; override true
+                // with advanced mode off, or override false, sets it to newSalary.
+                foreach (var resource in salaryResources)
                 {
-                    if (!advMode)
+                    if (resource.OverrideAdvancedProfitRate)
+                    {
+                        if (!advMode)
+                        {
+                            resource.Rate = newSalary;
+                        }
+                    }
+                    else
                     {
                         resource.Rate = newSalary;
                     }
                 }
-                else
-                {
-                    resource.Rate = newSalary;
-                }
             }
-
-            // Switched back on unconditionally, so with settings present AutoCalculate is true
-            // after this call whatever it was before.
-            AutoCalculate = true;
+            finally
+            {
+                // Restores the setting as it was before this call, even if a rate assignment throws.
+                AutoCalculate = wasAutoCalculate;
+            }
 
             if (recalculate)
             {
@@ -481,6 +488,9 @@ namespace Qualeria.Calculation.Common.Dtos
                     }
                     AllDocumentLinks.Clear();
                 }
+
+                if (_settings != null)
+                    _settings.PropertyChanged -= Calculation_PropertyChanged;
 
                 if (Root != null)
                 {
