@@ -488,7 +488,7 @@ namespace Qualeria.Calculation.Common.Dtos
             {               
                 if (OutEdges != null)
                 {
-                    foreach (var edge in OutEdges)
+                    foreach (var edge in OutEdges.Where(e => e.Target != null))
                     {
                         edge.Target.PropertyChanged -= post_PropertyChanged;
                     }
