@@ -59,7 +59,10 @@ namespace Qualeria.Calculation.Common.Dtos
                 _salesPrice = this.GetSalesPrice();
 
                 if (_salesPrice == 0 && _fullCost > 0)
+                {
                     Calculator.Calculate((ICalculationItem)this, (ICalculationRoot)this, CalculationSettings, false);
+                    _salesPrice = this.GetSalesPrice();
+                }
                 return _salesPrice;
             }
         }
