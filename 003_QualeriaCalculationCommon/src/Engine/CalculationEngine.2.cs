@@ -129,7 +129,7 @@ namespace Qualeria.Calculation.Common.Engine
                     var edge = item.InEdges.FirstOrDefault();
 
                     if (edge == null ||
-                        markup == null)
+                        (useAdvanced && markup == null))
                         continue;
 
                     var source = edge.Source;
