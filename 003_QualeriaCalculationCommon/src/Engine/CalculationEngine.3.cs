@@ -77,9 +77,10 @@ namespace Qualeria.Calculation.Common.Engine
             var assembly = typeof(CalculationEngine).Assembly;
             // The `??` turns a missing manifest resource into an `InvalidOperationException`
             // naming the resource, instead of failing later inside `XDocument.Load`.
-            var stream = assembly.GetManifestResourceStream("Qualeria.Calculation.Common.Resources.NumberFormatDefaults.xml")
+            using var stream = assembly.GetManifestResourceStream("Qualeria.Calculation.Common.Resources.NumberFormatDefaults.xml")
                                ?? throw new InvalidOperationException("Embedded resource 'Qualeria.Calculation.Common.Resources.NumberFormatDefaults.xml' was not found.");
-            var doc = XDocument.Load(new XmlTextReader(stream));
+            using var xmlReader = new XmlTextReader(stream);
+            var doc = XDocument.Load(xmlReader);
 
             // Matches on the `ID` attribute text against `id.ToString()`, so "7" matches `id` 7
             // but "07" does not. Elements without an `ID` attribute are skipped through `?.`, and
@@ -464,6 +465,8 @@ namespace Qualeria.Calculation.Common.Engine
                 {
                     ((IOrigin)edge.Source).OriginID = Guid.NewGuid();
                 }
+
+                _dataContext.RemoveEdge(parent.Calculation, edge);
 
                 // Subcontractor edges are not recalculated here. Otherwise the parent is
                 // recalculated against its calculation's root through the `Calculator`.
