@@ -131,6 +131,8 @@ public abstract partial class CalculationEngine : ICalculationEngine, INotifyPro
     public void CalculateTemplates()
     {
         var calculationTemplates = GetCalculationContainingTemplates(false);
+        if (calculationTemplates == null)
+            return;
         Calculator.Calculate((ICalculationRoot)calculationTemplates.Root, calculationTemplates, true);
     }
 
@@ -489,7 +491,7 @@ public abstract partial class CalculationEngine : ICalculationEngine, INotifyPro
     #endregion Model helpers methods
     public ICRUD GetAccess(Guid targetId, bool isFrameworkAuthorization)
     {
-        return _dataContext.GetAccess(targetId, true);
+        return _dataContext.GetAccess(targetId, isFrameworkAuthorization);
     }
     public ICalculationProject CreateNewCalculationProject(ICalculationProject project)
     {
