@@ -680,26 +680,33 @@ public abstract partial class CalculationEngine : ICalculationEngine, INotifyPro
 
         DisableAutoCalculate(calculation, false, false);
 
-        var newEdge = AddElementFromQualeriaPriceBankCore(elementItem, parent, quantity, level1Number, level2Number, level3Number, createGroupIfElementExist);
+        ICalculationEdge newEdge;
+        try
+        {
+            newEdge = AddElementFromQualeriaPriceBankCore(elementItem, parent, quantity, level1Number, level2Number, level3Number, createGroupIfElementExist);
 
-        if (elementItem.SelectedFactor != null)
-        {
-            newEdge.Factor = (float)elementItem.SelectedFactor.Factor;
-            _dataContext.SendEvent(new Fast.EdgeChanged
+            if (elementItem.SelectedFactor != null)
             {
-                CalculationId = newEdge.CalculationId,
-                Edge = newEdge,
-                Source = Fast.ChangeOrigin.Code,
-                Target = Fast.ChangeDirection.ToGui,
-                AutoCalculate = false
-            });
+                newEdge.Factor = (float)elementItem.SelectedFactor.Factor;
+                _dataContext.SendEvent(new Fast.EdgeChanged
+                {
+                    CalculationId = newEdge.CalculationId,
+                    Edge = newEdge,
+                    Source = Fast.ChangeOrigin.Code,
+                    Target = Fast.ChangeDirection.ToGui,
+                    AutoCalculate = false
+                });
+            }
+            foreach (var postItem in elementItem.Posts)
+            {
+                var edge = AddPostFromQualeriaPricebank(postItem, newEdge.Target, postItem.Amount, level1Number, level2Number, level3Number, false);
+            }
+            newEdge.Source.RefreshCalculationEdges(false, true);
         }
-        foreach (var postItem in elementItem.Posts)
+        finally
         {
-            var edge = AddPostFromQualeriaPricebank(postItem, newEdge.Target, postItem.Amount, level1Number, level2Number, level3Number, false);
+            EnableAutoCalculate(calculation);
         }
-        newEdge.Source.RefreshCalculationEdges(false, true);
-        EnableAutoCalculate(calculation);
 
         if (calculate)
         {
