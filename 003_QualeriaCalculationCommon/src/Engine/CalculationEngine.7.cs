@@ -20,9 +20,13 @@ public abstract partial class CalculationEngine : ICalculationEngine
     #region CalculationItems
     public ICalculationEdge AddPostWithNoNumber(IElement element, IPost post, double quantity, bool submitChanges)
     {
+        bool oldAutoCalculate = element.Calculation.AutoCalculate;
         DisableAutoCalculate(element.Calculation, false, false);
         var edge = element.AddPost(post, quantity);
-        EnableAutoCalculate(element.Calculation, recalculteAll: true, saveChanges: true);
+        if (oldAutoCalculate)
+        {
+            EnableAutoCalculate(element.Calculation, recalculteAll: true, saveChanges: true);
+        }
         Calculate(element, element.Calculation.Root, submitChanges);   // Unfortunately Calculation.AutoCalculate does not work with deep calculation, so we need to calculate here
 
         return edge;
@@ -159,7 +163,7 @@ public abstract partial class CalculationEngine : ICalculationEngine
         var edge = AddPostWithNoNumber(element, post, quantity, submitChanges: false);
         if (calculateAndSave)
         {
-            await CalculateAsync(element, _calculation?.Root, false, ct);
+            await CalculateAsync(element, element.Calculation.Root, false, ct);
             await SaveAsync(ct);
         }
         return edge;
@@ -284,6 +288,7 @@ public abstract partial class CalculationEngine : ICalculationEngine
 
         if (project == _project)
         {
+            _project = null;
             _calculation = null;
             SendPropertyChanged(NotifyObject.GetPropertyName(() => ActiveProjectName));
             SendPropertyChanged(NotifyObject.GetPropertyName(() => ActiveProject));
@@ -334,6 +339,7 @@ public abstract partial class CalculationEngine : ICalculationEngine
         await _dataContext.SubmitChangesAsync(ct);
         if (project == _project)
         {
+            _project = null;
             _calculation = null;
             SendPropertyChanged(NotifyObject.GetPropertyName(() => ActiveProjectName));
             SendPropertyChanged(NotifyObject.GetPropertyName(() => ActiveProject));
