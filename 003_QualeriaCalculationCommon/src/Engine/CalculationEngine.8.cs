@@ -267,6 +267,7 @@ public abstract partial class CalculationEngine : ICalculationEngine, INotifyPro
     public void DeleteResource(IResource resource, bool submitChanges = true)
     {
         var calculation = resource.Calculation;
+        bool autoCalculate = calculation.AutoCalculate;
         calculation.AutoCalculate = false;
 
         var parents = new List<ICalculationItem>();
@@ -291,7 +292,7 @@ public abstract partial class CalculationEngine : ICalculationEngine, INotifyPro
             {
                 if (post is IPost)
                 {
-                    this.DeleteResource(post as IPost, resource);
+                    this.DeleteResource(post as IPost, resource, submitChanges);
                 }
                 else
                 {
@@ -300,7 +301,7 @@ public abstract partial class CalculationEngine : ICalculationEngine, INotifyPro
             }
         }
 
-        calculation.AutoCalculate = true;
+        calculation.AutoCalculate = autoCalculate;
 
         if (submitChanges)
         {
@@ -336,6 +337,7 @@ public abstract partial class CalculationEngine : ICalculationEngine, INotifyPro
     {
         IResource newResource = _dataContext.CopyResource(oldResource);
         newResource.Rate = newValue;
+        bool autoCalculate = ActiveCalculation.AutoCalculate;
         ActiveCalculation.AutoCalculate = false;
 
         foreach (var targetEdge in targetEdges.ToList())
@@ -347,7 +349,7 @@ public abstract partial class CalculationEngine : ICalculationEngine, INotifyPro
         }
 
         newResource.ResetInAndOutEdges();
-        ActiveCalculation.AutoCalculate = true;
+        ActiveCalculation.AutoCalculate = autoCalculate;
         return newResource;
     }
 
