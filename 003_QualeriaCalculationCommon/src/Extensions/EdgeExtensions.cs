@@ -270,7 +270,7 @@ namespace Qualeria.Calculation.Common.Extensions
         {
             // Returns the first edge on the chain whose source has ItemType 'C', or null when a
             // source is missing or six edges pass without one.
-            if (edge.Source == null)
+            if (edge?.Source == null)
             {
                 return null;
             }
