@@ -267,7 +267,7 @@ namespace Qualeria.Calculation.Common.Extensions
             double? gfa = root.CalculationSettings.GrossFloorArea;
             double sumtotal = root.SumTotal;
 
-            return gfa != null ? sumtotal / gfa : 0;
+            return gfa != null && gfa != 0 ? sumtotal / gfa : 0;
         }
     }
 }
