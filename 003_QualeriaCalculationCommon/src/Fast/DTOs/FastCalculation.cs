@@ -1484,13 +1484,30 @@ public class FastCalculation : NotifyObject,
 
             if (edge != null && edge.HaveQuantityString)
             {
-                // Rewrites every occurrence of the old number text in the formula.
-                edge.QuantityString = edge.QuantityString.Replace(oldNumber, newNumber);
+                // Rewrites every item reference in the formula whose item part is the old number.
+                edge.QuantityString = ReplaceItemReference(edge.QuantityString, oldNumber, newNumber);
                 AddOrRemoveReferenceToDictionary(newNumber, id, references);
             }
         }
 
         references.Remove(oldNumber);
+    }
+
+    private static string ReplaceItemReference(string quantityString, string oldNumber, string newNumber)
+    {
+        var exprs = new ExpressionBuilder().Create(quantityString);
+
+        foreach (ParameterExpression parameter in exprs.Parameters)
+        {
+            if (parameter.Name != null && parameter.Name.StartsWith("[" + oldNumber) &&
+                ParameterParser.GetItemAndProperty(parameter.Name).Item1 == oldNumber)
+            {
+                quantityString = quantityString.Replace(parameter.Name,
+                    "[" + newNumber + parameter.Name.Substring(oldNumber.Length + 1));
+            }
+        }
+
+        return quantityString;
     }
 
     /// <summary>
@@ -1956,34 +1973,40 @@ public class FastCalculation : NotifyObject,
         }
 
         // Item_PropertyChanged recalculates on Rate changes only while AutoCalculate is true, so
-        // switching it off keeps the loop from starting one calculation per resource. It is set
-        // back to true afterwards, whatever its earlier value was.
+        // switching it off keeps the loop from starting one calculation per resource. Its earlier
+        // value is restored afterwards.
+        bool previousAutoCalculate = AutoCalculate;
         AutoCalculate = false; 
 
-        bool advcancedIsActive = CalculationSettings.ProfitsAdvancedModeIsEnabled;
-
-        foreach (var salary in salaries)
+        try
         {
-            if (salary?.Unit.UnitIsHours() ?? false)
+            bool advcancedIsActive = CalculationSettings.ProfitsAdvancedModeIsEnabled;
+
+            foreach (var salary in salaries)
             {
-                // A resource that overrides the advanced profit rate keeps its rate while advanced
-                // mode is on and takes newSalary when it is off. All other hour-based salaries
-                // always take newSalary.
-                if (salary.OverrideAdvancedProfitRate)
+                if (salary?.Unit.UnitIsHours() ?? false)
                 {
-                    if (!advcancedIsActive)
+                    // A resource that overrides the advanced profit rate keeps its rate while advanced
+                    // mode is on and takes newSalary when it is off. All other hour-based salaries
+                    // always take newSalary.
+                    if (salary.OverrideAdvancedProfitRate)
+                    {
+                        if (!advcancedIsActive)
+                        {
+                            salary.Rate = newSalary;
+                        }
+                    }
+                    else
                     {
                         salary.Rate = newSalary;
                     }
                 }
-                else
-                {
-                    salary.Rate = newSalary;
-                }
             }
         }
-
-        AutoCalculate = true;
+        finally
+        {
+            AutoCalculate = previousAutoCalculate;
+        }
 
         if (recalculate)
         {
