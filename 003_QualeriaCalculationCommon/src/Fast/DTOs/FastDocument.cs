@@ -30,7 +30,7 @@ namespace Qualeria.Calculation.Common.Fast.DTOs
         public Guid CurrentDocumentVersionID
         {
             get { return _currentDocumentVersionID; }
-            set { _currentDocumentVersionID = value; SendPropertyChanged(nameof(CurrentDocumentVersionID)); }
+            set { if (_currentVersion?.Id != value) { _currentVersion = null; } _currentDocumentVersionID = value; SendPropertyChanged(nameof(CurrentDocumentVersionID)); }
         }
 
         public Guid OwnerID
@@ -90,6 +90,7 @@ namespace Qualeria.Calculation.Common.Fast.DTOs
             set
             {
                 _currentVersion = value;
+                if (value != null) { _currentDocumentVersionID = value.Id; }
                 SendPropertyChanged(nameof(CurrentDocumentVersion));
             }
         }
