@@ -128,6 +128,7 @@ namespace Qualeria.Calculation.Common.Fast.DTOs
                     _quantityAmendment = value;
                     SendPropertyChanged(nameof(QuantityAmendmentPercentage));
                     SendPropertyChanged(nameof(QuantityAmendment));
+                    SendPropertyChanged(nameof(HasQuantityAmendment));
                 }
             }
         }
@@ -231,6 +232,7 @@ namespace Qualeria.Calculation.Common.Fast.DTOs
                 {
                     _fullCost = value;
                     SendPropertyChanged(nameof(FullCost));
+                    SendPropertyChanged(nameof(Profit));
                 }
             }
         }
@@ -372,6 +374,7 @@ namespace Qualeria.Calculation.Common.Fast.DTOs
                 {
                     _salesPrice = value;
                     SendPropertyChanged(nameof(SalesPrice));
+                    SendPropertyChanged(nameof(Profit));
                 }
             }
         }
