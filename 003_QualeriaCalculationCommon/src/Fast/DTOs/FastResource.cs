@@ -331,6 +331,7 @@ public class FastResource : FastItem, IResource, IIdentifiable, IHaveGwp, IHaveD
                 return;
             this._gwpValue = value;
             this.SendPropertyChanged("GwpValue");
+            this.SendPropertyChanged("GwpTotalValue");
         }
     }
 
