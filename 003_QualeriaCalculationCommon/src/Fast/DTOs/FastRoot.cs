@@ -126,6 +126,7 @@ public class FastRoot : FastItem, ICalculationRoot, IRoot
             if (this._salesPrice == 0 && this._fullCost > 0)
             {
                 Calculator.Calculate(this, this, this.CalculationSettings, false);
+                this._salesPrice = this.GetSalesPrice();
             }
             
             return this._salesPrice;
