@@ -76,7 +76,7 @@ namespace Qualeria.Calculation.Common.Fast
                     var guid = id.ToObject<string>();
                     if (guid != null)
                     {
-                        _objects.Add(guid, fi);
+                        _objects[guid] = fi;
                     }
                 }
 
