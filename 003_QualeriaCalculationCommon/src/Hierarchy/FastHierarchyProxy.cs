@@ -39,11 +39,12 @@ public class FastHierarchyProxy : IVertexListGraph<ICalculationItem, ICalculatio
         // Gather only the outgoing edges from the starting root item (sourceItem)
         Edges.AddRange(RootItem.OutEdges.Cast<FastEdge>()); // Level 1
         // Each level follows the targets of the level above. An item reached by two paths has its
-        // out edges added once per path, so Edges can hold the same edge more than once. Cast
-        // throws if any edge is not a FastEdge.
+        // out edges added once per path, and the duplicates are then removed so each edge is kept
+        // once. Cast throws if any edge is not a FastEdge.
         Edges.AddRange(RootItem.OutEdges.SelectMany(e => e.Target.OutEdges).Cast<FastEdge>()); // Level 2
         Edges.AddRange(RootItem.OutEdges.SelectMany(e => e.Target.OutEdges).SelectMany(i => i.Target.OutEdges).Cast<FastEdge>()); // Level 3
         Edges.AddRange(RootItem.OutEdges.SelectMany(e => e.Target.OutEdges).SelectMany(i => i.Target.OutEdges).SelectMany(i => i.Target.OutEdges).Cast<FastEdge>()); // Level 4
+        Edges = Edges.Distinct().ToList();
 
         var targetIds = Edges.Select(e => e.TargetID).Distinct().ToArray();
 
