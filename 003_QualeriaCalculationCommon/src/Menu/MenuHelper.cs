@@ -120,6 +120,10 @@ namespace Qualeria.Calculation.Common.Menu
                             continue;
                     }
                     UpdateItemCount(item, allEdges);
+                    if (item.Level == 1)
+                    {
+                        editedCount += item.EdgeCount;
+                    }
                 }
                 catch { }
             }
@@ -188,10 +192,11 @@ namespace Qualeria.Calculation.Common.Menu
         public static List<MenuItem> AddChapters(IEnumerable<ILookupValue> chapters, MenuRoot menuRoot, MenuItem parent, string chapterNumber, bool selectSingle = false)
         {
             List<MenuItem> addedChapters = new List<MenuItem>();
-            ILookupValue chapter = chapters.FirstOrDefault(t => t.Code == int.Parse(chapterNumber, CultureInfo.InvariantCulture));
+            bool parsedChapter = int.TryParse(chapterNumber, NumberStyles.Integer, CultureInfo.InvariantCulture, out int chapterCode);
+            ILookupValue chapter = parsedChapter ? chapters.FirstOrDefault(t => t.Code == chapterCode) : null;
             if (chapter != null)
             {
-                string code = chapter.Code.ToString("D2", CultureInfo.InvariantCulture);
+                string code = chapter.Code == -1 ? "-1" : chapter.Code.ToString("D2", CultureInfo.InvariantCulture);
                 string name = chapter.Name;
                 if (code.Length == 3 && code[0] == '0')
                 {
@@ -416,7 +421,7 @@ namespace Qualeria.Calculation.Common.Menu
                         return menuItem;
                     }
                 default:
-                    return AddEmptyMenuItem(calculation, menuRoot, menuRoot.Level1, string.Empty, parent);
+                    return AddEmptyMenuItem(calculation, menuRoot, typeToAdd, string.Empty, parent);
             }
         }
 
@@ -452,7 +457,7 @@ namespace Qualeria.Calculation.Common.Menu
                 int maxNumber;
                 if (parent != null)
                 {
-                    maxNumber = (parent.SubItems.Max(i => i.NumberAsInt.Value));
+                    maxNumber = (parent.SubItems.Select(i => i.NumberAsInt.Value).DefaultIfEmpty(0).Max());
                 }
                 else
                 {
