@@ -273,7 +273,7 @@ namespace Qualeria.Calculation.Common.Menu
                 {
                     foreach (var item in SubItems)
                     {
-                        if (item.Number.CompareTo(zenvoriaMenuItem.Number) < 0)
+                        if (string.Compare(item.Number, zenvoriaMenuItem.Number) < 0)
                             i++;
                     }
                 }
@@ -299,8 +299,8 @@ namespace Qualeria.Calculation.Common.Menu
         public bool DeleteSubItem(TSelf zenvoriaMenuItem)
         {
             if (SubItems.Contains(zenvoriaMenuItem))
-                SubItems.Remove(zenvoriaMenuItem);
-            return true;
+                return SubItems.Remove(zenvoriaMenuItem);
+            return false;
         }
 
         public bool Swap(TSelf item1, TSelf item2, bool insertBefore)
@@ -315,7 +315,7 @@ namespace Qualeria.Calculation.Common.Menu
             {
                 SubItems.Remove(item1);
                 var i = SubItems.IndexOf(item2);
-                if (i == SubItems.Count - 1)
+                if (i == SubItems.Count - 1 && !insertBefore)
                     SubItems.Add(item1);
                 else if (insertBefore)
                     SubItems.Insert(i, item1);
