@@ -323,8 +323,9 @@ namespace Qualeria.Calculation.Common.Menu
         {
             var result = 1;
             var item = GetCurrentFloor();
-            if (item != null && !string.IsNullOrEmpty(item.Number))
-                int.TryParse(item.Number, out result);
+            int parsed;
+            if (item != null && !string.IsNullOrEmpty(item.Number) && int.TryParse(item.Number, out parsed))
+                result = parsed;
 
             return result;
         }
@@ -588,6 +589,7 @@ namespace Qualeria.Calculation.Common.Menu
             var result = 0;
             var numFound = false;
             var sign = 1;
+            Array.Sort(array);
             if (!asc)
             {
                 sign = -1;
