@@ -163,7 +163,7 @@ namespace Qualeria.Calculation.Common
             {
                 foreach (var subItem in SubItems)
                 {
-                    if (subItem.Number.CompareTo(zenvoriaMenuItem.Number) < 0)
+                    if (string.Compare(subItem.Number, zenvoriaMenuItem.Number) < 0)
                     {
                         insertIndex++;
                     }
@@ -193,9 +193,9 @@ namespace Qualeria.Calculation.Common
         {
             if (SubItems.Contains(zenvoriaMenuItem))
             {
-                SubItems.Remove(zenvoriaMenuItem);
+                return SubItems.Remove(zenvoriaMenuItem);
             }
-	        return true;
+	        return false;
         }
 
         #endregion	
@@ -220,7 +220,7 @@ namespace Qualeria.Calculation.Common
             {
                 SubItems.Remove(item1);
                 var ind = SubItems.IndexOf(item2);
-                if (ind == SubItems.Count - 1)
+                if (ind == SubItems.Count - 1 && !insertBefore)
                 {
                     SubItems.Add(item1);
                 }
