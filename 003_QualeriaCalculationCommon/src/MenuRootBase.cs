@@ -300,7 +300,7 @@ namespace Qualeria.Calculation.Common
             var floorItem = GetCurrentFloor();
             if (floorItem != null && !string.IsNullOrEmpty(floorItem.Number)) 
             {
-                int.TryParse(floorItem.Number, out floorNumber);
+                if (!int.TryParse(floorItem.Number, out floorNumber)) floorNumber = 1;
             }
             return floorNumber;
         }
@@ -581,6 +581,8 @@ namespace Qualeria.Calculation.Common
             var result = 0;
             var match = false;
             var multiplier = 1;
+
+            Array.Sort(array);
 
             if (!asc)
             {
