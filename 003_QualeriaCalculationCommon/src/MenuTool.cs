@@ -177,6 +177,7 @@ namespace Qualeria.Calculation.Common
                 menuRoot = ZenvoriaMenuRootFactory.ZenvoriaMenuRoot(calculation);
             else
                 menuRoot.ClearEdgeCounts();
+            calculation.MenuRoot = menuRoot;
             // Create menu transactions
             var edges = calculation.GetAllEdgesOrdered();
             foreach (var edge in edges)
