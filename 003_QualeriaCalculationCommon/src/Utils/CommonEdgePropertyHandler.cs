@@ -250,13 +250,13 @@ namespace Qualeria.Calculation.Common.Utils
             {
                 if (allReferencesToPrices.ContainsKey(number))
                 {
-                    foreach (var edgeId in allReferencesToPrices[number])
+                    foreach (var edgeId in allReferencesToPrices[number].ToList())
                     {
                         var edgeWithChangedPrice = allEdges.FirstOrDefault(e => e.ID == edgeId);
                         if (edgeWithChangedPrice == null)
                         {
                             // Edgen kan ha flyttats eller returnerade null 
-                            allReferencesToPrices.Remove(number);
+                            allReferencesToPrices[number].Remove(edgeId);
 
                             continue;
                         }
