@@ -90,6 +90,7 @@ namespace Qualeria.Calculation.Common.Utils
                             result.HelpMaterialCosts += r.FullCost;
                             break;
                         case ResourceKind.InternalSubContractor:
+                            result.SubContractorCosts += r.FullCost;
                             break;
                         default: // Other
                             result.MiscCosts += r.FullCost;
