@@ -145,7 +145,7 @@ namespace Qualeria.Calculation.Common.Utils
 
                     if (item.CalculationSettings.IsPostCalculation && !string.IsNullOrEmpty(filter.ResourceName))
                     {
-                        edges = edges.Where(ca => ca.Target != null && !(ca.Target.Name.IndexOf(filter.ResourceName, StringComparison.CurrentCultureIgnoreCase) < 0));
+                        edges = edges.Where(ca => ca.Target != null && ca.Target.OutEdges.Any(e => e.Target.Name.IndexOf(filter.ResourceName, StringComparison.CurrentCultureIgnoreCase) >= 0));
                     }
                     else if (item.CalculationSettings.IsElementCalculation && !string.IsNullOrEmpty(filter.ResourceName))
                     {
@@ -206,7 +206,7 @@ namespace Qualeria.Calculation.Common.Utils
                                 {
                                     if (e.Target.IsElement())
                                     {
-                                        return e.Target.OutEdges.Any(p => p.Target.NsCodeContains(filter.NSCode)) || ca.Target.NsCodeContains(filter.NSCode);
+                                        return e.Target.OutEdges.Any(p => p.Target.NsCodeContains(filter.NSCode)) || e.Target.NsCodeContains(filter.NSCode);
                                     }
                                     return e.Target.NsCodeContains(filter.NSCode);
                                 });
@@ -278,7 +278,7 @@ namespace Qualeria.Calculation.Common.Utils
                     }
                     else if (item.ItemType == 'E' && !string.IsNullOrEmpty(filter.PostName))
                     {
-                        edges = edges.Where(ca => ca.Target.OutEdges.Any(i => ca.Target.Name.IndexOf(filter.PostName, StringComparison.CurrentCultureIgnoreCase) >= 0));
+                        edges = edges.Where(ca => ca.Target.Name.IndexOf(filter.PostName, StringComparison.CurrentCultureIgnoreCase) >= 0);
                     }
 
                     if (item.ItemType == 'C' && !string.IsNullOrEmpty(filter.ResourceName))
@@ -361,7 +361,7 @@ namespace Qualeria.Calculation.Common.Utils
                             {
                                 if (ca.Target == null || !ca.Target.OutEdges.Any(e => e.QuantitySum == 0))
                                 {
-                                    return ca.Target.OutEdges.SelectMany(x => x.Target.OutEdges).Any(e => e.QuantitySum == 0);
+                                    return ca.Target != null && ca.Target.OutEdges.SelectMany(x => x.Target.OutEdges).Any(e => e.QuantitySum == 0);
                                 }
                             }
                         }
