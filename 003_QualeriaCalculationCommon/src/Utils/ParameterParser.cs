@@ -116,7 +116,7 @@ namespace Qualeria.Calculation.Common.Utils
                 if (item.Number == _refToSelf)
                 {
                     var edge = item.InEdges.FirstOrDefault();
-                    if (edge.Source is IElement)
+                    if (edge?.Source is IElement)
                     {
                         return edge.Source as IElement;
                     }
@@ -134,7 +134,7 @@ namespace Qualeria.Calculation.Common.Utils
                 var item = _items.FirstOrDefault(i => i.Number == postNumber);
                 if (item != null)
                 {
-                    return (item.OutEdges.OfType<IPost>().Any(edge => edge.Number == postNumber));
+                    return (item.OutEdges.Any(edge => edge.Target is ICalculationItemWithNumber target && target.Number == _refToSelf));
                 }
             }
             return false;
@@ -155,7 +155,7 @@ namespace Qualeria.Calculation.Common.Utils
                 IsGuid = true;
             }
 
-            var item = (postNumber?.Length == 32 || IsGuid == true) && (Guid.TryParse(postNumber, out g)) ? _items.FirstOrDefault(i => i.ID == g) : _items.FirstOrDefault(i => i.Number == postNumber);
+            var item = (postNumber?.Length == 32 || postNumber?.Length == 36 || IsGuid == true) && (Guid.TryParse(postNumber, out g)) ? _items.FirstOrDefault(i => i.ID == g) : _items.FirstOrDefault(i => i.Number == postNumber);
             return GetValueFromItem(item, property);
         }
 
@@ -176,7 +176,7 @@ namespace Qualeria.Calculation.Common.Utils
                     {
                         if (property == "Consumption" && edge.Target.IsPost() && edge.Source.IsElement() && ((IElement)edge.Source).Number == _refToSelf)
                             throw new InvalidOperationException("Circular dependency in reference for consumption");
-                        if (_refToSelf != null && edge.HaveQuantityString && edge.QuantityString.Contains(_refToSelf))
+                        if (_refToSelf != null && edge.HaveQuantityString && edge.QuantityString.Contains("[" + _refToSelf + "]"))
                         {
                             throw new InvalidOperationException("Circular dependency in reference");
                         }
@@ -197,7 +197,7 @@ namespace Qualeria.Calculation.Common.Utils
 
         private bool IsEdgeProperty(string property)
         {
-            return "Quantity, QuantitySum, QuantityAmendment, QuantityDelta, Consumption, FullCost, SalesPrice, TimeConsumption".Contains(property);
+            return "Quantity, QuantitySum, QuantityAmendment, QuantityDelta, Consumption, FullCost, SalesPrice, TimeConsumption".Split(new[] { ", " }, StringSplitOptions.None).Contains(property);
         }
     }
 
