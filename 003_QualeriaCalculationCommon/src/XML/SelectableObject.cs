@@ -325,15 +325,15 @@ namespace Qualeria.Calculation.Common.XML
                 return false;
 
             // Moves bp1 next to bp2 rather than exchanging the two. bp1 is removed first, so bp2's
-            // index is read after the shift. When bp2 is then last, bp1 is appended whatever
-            // insertBefore says. Example: [A,B,C] with Swap(A,C,true) gives [B,C,A], and
+            // index is read after the shift. insertBefore places bp1 just before bp2, otherwise
+            // just after it. Example: [A,B,C] with Swap(A,C,true) gives [B,A,C], and
             // Swap(C,A,true) gives [C,A,B].
             if (this.Items.Contains(bp1) && this.Items.Contains(bp2))
             {
                 this.Items.Remove(bp1);
                 int point = this.Items.IndexOf(bp2);
 
-                if (point == this.Items.Count - 1)
+                if (insertBefore == false && point == this.Items.Count - 1)
                 {
                     this.Items.Add(bp1);
                 }
