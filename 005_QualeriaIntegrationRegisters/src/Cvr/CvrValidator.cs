@@ -44,10 +44,16 @@ namespace Qualeria.Integration.Registers.Cvr
             switch (country)
             {
                 case CvrCountry.NO:
-                    phoneNumber = phoneNumber.Replace("0047", "").Replace("+47", "");
+                    if (phoneNumber.StartsWith("0047", System.StringComparison.Ordinal))
+                        phoneNumber = phoneNumber.Substring(4);
+                    else if (phoneNumber.StartsWith("+47", System.StringComparison.Ordinal))
+                        phoneNumber = phoneNumber.Substring(3);
                     break;
                 case CvrCountry.DK:
-                    phoneNumber = phoneNumber.Replace("0045", "").Replace("+45", "");
+                    if (phoneNumber.StartsWith("0045", System.StringComparison.Ordinal))
+                        phoneNumber = phoneNumber.Substring(4);
+                    else if (phoneNumber.StartsWith("+45", System.StringComparison.Ordinal))
+                        phoneNumber = phoneNumber.Substring(3);
                     break;
                 default:
                     return false;
