@@ -57,7 +57,7 @@ namespace Qualeria.Integration.Registers.BrReg
             {
                 var url = BaseUrl;
                 var options = new RestClientOptions(url) { BaseUrl = new Uri(url) };
-                var client = new RestClient(options,
+                using var client = new RestClient(options,
                     configureSerialization: c => c.UseSerializer(() => new BrRegSerializer()));
 
                 var request = new RestRequest("enheter", Method.Get);

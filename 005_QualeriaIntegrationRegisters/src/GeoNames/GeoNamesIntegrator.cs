@@ -17,7 +17,7 @@ namespace Qualeria.Integration.Registers.GeoNames
             {
                 var url = BaseUrl;
                 var options = new RestClientOptions(url) { BaseUrl = new Uri(url), Timeout = TimeSpan.FromMilliseconds(5000) };
-                var client = new RestClient(options);
+                using var client = new RestClient(options);
 
                 var request = new RestRequest("/postalCodeLookupJSON", Method.Get)
                         .AddQueryParameter("username", "GEONAMES_USERNAME");
