@@ -111,7 +111,7 @@ namespace Qualeria.Integration.Registers.Gs1
             if (!string.IsNullOrEmpty(_accessToken))
             {
                 var jwt = new JwtSecurityToken(_accessToken);
-                if (jwt.ValidTo > DateTime.Now)
+                if (jwt.ValidTo > DateTime.UtcNow)
                 {
                     return _accessToken;
                 }
@@ -132,7 +132,7 @@ namespace Qualeria.Integration.Registers.Gs1
 
         private async Task<string> GetAccessToken(Token token)
         {
-            var client = new RestClient(Config.ApiBaseUrl);
+            using var client = new RestClient(Config.ApiBaseUrl);
 
             var req = new RestRequest($"Token/ExchangeToken", Method.Post)
                 .AddJsonBody(new { token = token.access_token, purpose = "AccessToken" });
@@ -150,7 +150,7 @@ namespace Qualeria.Integration.Registers.Gs1
 
         private async Task<Token> GetToken()
         {
-            var client = new RestClient(Config.TokenUrl);
+            using var client = new RestClient(Config.TokenUrl);
 
             var req = new RestRequest("", Method.Post);
             req.AddHeader("Content-Type", @"application/x-www-form-urlencoded");
@@ -171,12 +171,12 @@ namespace Qualeria.Integration.Registers.Gs1
 
         public async Task<GlnSearchResult> GetDetails(long gln)
         {
-            if (!IsAuthenticated)
+            if (!IsAuthenticated || string.IsNullOrEmpty(_accessToken) || new JwtSecurityToken(_accessToken).ValidTo <= DateTime.UtcNow)
             {
                 await Authenticate();
             }
 
-            var client = new RestClient(new RestClientOptions(Config.ApiBaseUrl)
+            using var client = new RestClient(new RestClientOptions(Config.ApiBaseUrl)
             {
                 Authenticator = new JwtAuthenticator(_accessToken)
             });
@@ -217,12 +217,12 @@ namespace Qualeria.Integration.Registers.Gs1
 
         public async Task<GlnSearchResult> Search(long? gln, string name, string orgNo, string city)
         {
-            if (!IsAuthenticated)
+            if (!IsAuthenticated || string.IsNullOrEmpty(_accessToken) || new JwtSecurityToken(_accessToken).ValidTo <= DateTime.UtcNow)
             {
                 await Authenticate();
             }
 
-            var client = new RestClient(new RestClientOptions(Config.ApiBaseUrl)
+            using var client = new RestClient(new RestClientOptions(Config.ApiBaseUrl)
             {
                 Authenticator = new JwtAuthenticator(_accessToken)
             });
