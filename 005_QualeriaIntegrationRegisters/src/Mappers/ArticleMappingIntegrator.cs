@@ -57,7 +57,7 @@ namespace Qualeria.Integration.Registers.Mappers
         {
             try
             {
-                var client = GetClient();
+                using var client = GetClient();
                 var request = new RestRequest("mapping/source/{articleSource}/supplier/{supplierIdentifier}/article/{articleNumber}", Method.Get);
                 request.AddUrlSegment("articleSource", articleSource);
                 request.AddUrlSegment("supplierIdentifier", supplierIdentifier);
@@ -83,7 +83,7 @@ namespace Qualeria.Integration.Registers.Mappers
         {
             try
             {
-                var client = GetClient();
+                using var client = GetClient();
                 var isUnitNull = string.IsNullOrEmpty(articleUnit);
                 var request = new RestRequest(isUnitNull ? "mapping/source/{articleSource}/article/{articleNumber}" : "mapping/source/{articleSource}/article/{articleNumber}/unit/{articleUnit}", Method.Get);
                 request.AddUrlSegment("articleSource", articleSource);
@@ -109,7 +109,7 @@ namespace Qualeria.Integration.Registers.Mappers
         {
             try
             {
-                var client = GetClient();
+                using var client = GetClient();
                 var request = new RestRequest("mapping/add", Method.Post);
                 mapping.CreatedDate = System.DateTime.UtcNow;
                 request.AddJsonBody(mapping);
@@ -126,7 +126,7 @@ namespace Qualeria.Integration.Registers.Mappers
         {
             try
             {
-                var client = GetClient();
+                using var client = GetClient();
                 var request = new RestRequest("mapping/add", Method.Post);
                 mapping.CreatedDate = System.DateTime.UtcNow;
                 request.AddJsonBody(mapping);
@@ -144,7 +144,7 @@ namespace Qualeria.Integration.Registers.Mappers
         {
             try
             {
-                var client = GetClient();
+                using var client = GetClient();
                 var request = new RestRequest("mapping/addMany", Method.Post);
                 request.AddJsonBody(mappings);
                 var response = client.Execute(request);
@@ -160,7 +160,7 @@ namespace Qualeria.Integration.Registers.Mappers
         {
             try
             {
-                var client = GetClient();
+                using var client = GetClient();
                 var request = new RestRequest("mapping/{CustomerId}/{Id}", Method.Delete);
                 request.AddUrlSegment("CustomerId", customerId);
                 request.AddUrlSegment("Id", id);
@@ -177,7 +177,7 @@ namespace Qualeria.Integration.Registers.Mappers
         {
             try
             {
-                var client = GetClient(60000);
+                using var client = GetClient(60000);
                 var request = new RestRequest("mapping/report", Method.Post);
                 request.AddJsonBody(reports);
                 var response = client.Execute(request);
@@ -193,7 +193,7 @@ namespace Qualeria.Integration.Registers.Mappers
         {
             try
             {
-                var client = GetClient(30000);
+                using var client = GetClient(30000);
                 var request = new RestRequest("mapping/validate", Method.Post);
                 request.AddJsonBody(mappings);
                 var response = client.Execute(request);
