@@ -51,7 +51,7 @@ namespace Qualeria.Integration.Registers.Ssb
                 return cachedResult;
             }
 
-            var client = new RestClient(
+            using var client = new RestClient(
                 new RestClientOptions
                 {
                     BaseUrl = new Uri(_datasetBaseUrl),
