@@ -19,7 +19,7 @@ namespace Qualeria.Integration.Registers.StatBank
         /// </summary>
         public PriceIndexData GetData(int timeOut = 5000)
         {
-            var client = new RestClient(
+            using var client = new RestClient(
                 new RestClientOptions
                 {
                     BaseUrl = new Uri(_dataBaseUrl),
