@@ -69,7 +69,7 @@ namespace Qualeria.Production.Common.Dtos
             {
                 if (Quantity > 0)
                 {
-                    return (ProgressInPeriod ?? 0) / Quantity;
+                    return (ProgressInPeriod ?? 0) / Quantity * 100;
                 }
 
                 return 0;
