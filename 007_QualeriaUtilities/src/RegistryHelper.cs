@@ -110,7 +110,9 @@ namespace Qualeria.Utilities
                                     {
                                         if ( prog != null )
                                         {
-                                            string programCommand = prog.OpenSubKey( @"shell\open\command" ).GetValue( null ).ToString();
+                                            string programCommand;
+                                            using ( var commandKey = prog.OpenSubKey( @"shell\open\command" ) )
+                                                programCommand = commandKey.GetValue( null ).ToString();
 
                                             ZenvoriaProcessInfo processInfo = new ZenvoriaProcessInfo( null, ProcessStatus.ErrorNoDefaultApp );
                                             GetProcessStartInfoCore( file, programCommand, processInfo );
@@ -230,7 +232,7 @@ namespace Qualeria.Utilities
                 }
             }
 
-            program = program.Replace( codeFormat, file );
+            program = program.Contains( codeFormat ) ? program.Replace( codeFormat, file ) : String.Format( @"{0} ""{1}""", program, file );
 
             psi.Arguments = program;
 
