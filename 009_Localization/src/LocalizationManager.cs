@@ -24,7 +24,10 @@ namespace Localization
 		/// <param name="action">Action to execute</param>
 		public static void AddHandler(object obj, Action action)
 		{
-			Actions.Add(obj.GetHashCode(), action);
+			int id = obj.GetHashCode();
+			Action existing;
+			Actions.TryGetValue(id, out existing);
+			Actions[id] = existing + action;
 		}
 
 		/// <summary>
