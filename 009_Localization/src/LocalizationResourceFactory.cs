@@ -23,6 +23,7 @@ namespace Localization
 		internal static readonly List<Uri> LoadedResources = new List<Uri>();
 
 		private static int ExceptionCount = 0;
+		private static readonly object SyncRoot = new object();
 		#endregion
 
 		static LocalizationResourceFactory()
@@ -53,6 +54,9 @@ namespace Localization
 		/// If 'noError' is true returns String.Empty</returns>
 		public static string GetText(Uri source, string path, string lang = null, bool noError = false)
 		{
+			lock (SyncRoot)
+			{
+			lang = string.IsNullOrEmpty(lang) ? LocalizationResource.Language : lang;
 			Uri defaultSource = new Uri("pack://application:,,,/Localization;component/LocalizationResource/Localization.no.hlx");
 			if (LoadedResources.Contains(defaultSource) == false)
 			{ LoadResource(defaultSource, ""); }
@@ -86,6 +90,7 @@ namespace Localization
 			{
 				return noError ? string.Empty : "MissingText";
 			}
+			}
 		}
 
 		private static string TryGetFailoverText(string key, string lang)
@@ -94,7 +99,7 @@ namespace Localization
 
 			string failover = string.Empty;
 			if (lang == "pl")
-			{ failover = Sentences[key]["en"]; }
+			{ Sentences[key].TryGetValue("en", out failover); }
 
 			if (string.IsNullOrEmpty(failover))
 			{ failover = Sentences[key]["no"]; }
@@ -106,10 +111,13 @@ namespace Localization
 		{
 			return await Task.Run(() =>
 			{
+				lock (SyncRoot)
+				{
 				if (LoadedResources.Contains(source) == false)
 				{ LoadResource(source, ""); }
 
-				return Sentences[path]["no"];
+				return Sentences["_" + path][string.IsNullOrEmpty(lang) ? "no" : lang];
+				}
 			});
 		}
 
@@ -129,6 +137,7 @@ namespace Localization
 				{ stream = Application.GetResourceStream(s).Stream; }
 				catch (IOException) { continue; } catch (Exception) { continue; }
 
+				using (stream)
 				try
 				{
 					foreach (XElement el in XDocument.Load(stream).Descendants("text"))
@@ -171,6 +180,7 @@ namespace Localization
 				{ stream = File.Exists(p) ? File.OpenRead(p) : Application.GetResourceStream(s).Stream; }
 				catch (IOException) { continue; } catch (Exception) { continue; }
 
+				using (stream)
 				if (Resources.ContainsKey(s.AbsoluteUri) == false)
 				{
 					var document = XDocument.Load(stream);
@@ -228,15 +238,16 @@ namespace Localization
 			try { return GetText(new Uri(fileIdentifier), path, currentLanguage, noError).Replace("\\n", Environment.NewLine); }
 			catch (Exception)
 			{
-				if (noError)
+				if (noError == false)
 				{ throw; }
 			}
 
 			Dictionary<string, string> sentences = GetSentences(Resource.Source, path, string.IsNullOrEmpty(lang) ? currentLanguage : lang);
 
-			return string.IsNullOrEmpty(sentences[string.IsNullOrEmpty(lang) ? currentLanguage : lang])
+			string found;
+			return sentences.TryGetValue(string.IsNullOrEmpty(lang) ? currentLanguage : lang, out found) == false || string.IsNullOrEmpty(found)
 				? sentences["no"]
-				: sentences[string.IsNullOrEmpty(lang) ? currentLanguage : lang];
+				: found;
 		}
 		#endregion
 
