@@ -37,9 +37,8 @@ namespace Localization
 		}
 
 		#region properties
-		[ConstructorArgument("source")]
+		[ConstructorArgument("resource")]
 		public LocalizationResource Resource { get; set; }
-		[ConstructorArgument("common")]
 		public LocalizationResource CommonResource { get; set; }
 
 		/// <summary>
@@ -99,7 +98,9 @@ namespace Localization
 				Mode = BindingMode.OneWay,
 				UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
 				FallbackValue = "[null]",
-				TargetNullValue = LocalizationResourceFactory.GetText(new Uri(txt), Path, Language)
+				TargetNullValue = StringFormat == null
+					? LocalizationResourceFactory.GetText(new Uri(txt), Path, Language)
+					: string.Format(StringFormat, LocalizationResourceFactory.GetText(new Uri(txt), Path, Language))
 			}
 			.ProvideValue(serviceProvider);
 		}
