@@ -158,6 +158,11 @@ namespace Qualeria.Tests.Common
             Assert.Equal(4000, Edge(_wall).FullCost, 6);
             Assert.Equal(4000 + 1200, _root.FullCost, 6);
             Assert.Equal(4650 + 1320, _root.SalesPrice, 6);
+
+            _settings.AutoCalculate = false;
+            _calc.CalculateSalary(600);
+            Assert.Equal(600, _salary.Rate);
+            Assert.False(_settings.AutoCalculate);
         }
 
         [Fact]

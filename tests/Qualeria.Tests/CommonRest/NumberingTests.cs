@@ -62,6 +62,9 @@ namespace Qualeria.Tests.CommonRest
             Assert.Equal( "2", NumberTool.GetPostNumberPartValue( _c.Window, NumberFormatType.Series ) );
             Assert.NotNull( _c.Window.NumberDetailsStorage );
             Assert.Equal( "04.24.001", _c.Partition.Number );
+
+            var element = new FastElement { Number = "01.21.001" };
+            Assert.Equal( "02.21.001", new CompatibilityFixer( null, _c.Calculation ).SetPostNumberPartLegacy( element, NumberFormatType.Floor, "2" ) );
         }
     }
 }

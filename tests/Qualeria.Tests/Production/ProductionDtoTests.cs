@@ -70,6 +70,7 @@ namespace Qualeria.Tests.Production
             Assert.Equal( 4, leaf.ProgressLocked );
             Assert.Equal( 5, leaf.TotalProgress );
             Assert.Equal( 50, leaf.ProgressPercentage );
+            Assert.Equal( 10, leaf.ProgressInPeriodePercentage );
 
             Assert.True( production.CanUpdateProgress );
             production.FinalInvoice.IsInvoiced = true;

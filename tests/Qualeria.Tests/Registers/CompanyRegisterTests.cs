@@ -73,6 +73,7 @@ namespace Qualeria.Tests.Registers
             Assert.True( cvr.IsValidCompanyNumber( "31415926", CvrCountry.DK ) );
             Assert.False( cvr.IsValidCompanyNumber( "3141592A", CvrCountry.DK ) );
             Assert.True( cvr.IsValidPhoneNumber( "+4755123456", CvrCountry.NO ) );
+            Assert.True( cvr.IsValidPhoneNumber( "55004712", CvrCountry.NO ) );      // prefix digits inside the number stay
             Assert.True( cvr.IsValidPhoneNumber( "+4533221100", CvrCountry.DK ) );
             Assert.False( cvr.IsValidPhoneNumber( "+4733221100", CvrCountry.DK ) );  // the other country's prefix
         }
