@@ -185,8 +185,8 @@ namespace Qualeria.Calculation.Common
 
         public bool DeleteSubItem(string number)
         {
-            var pisteen = SubItems.FirstOrDefault(a => a.Number == number);
-	        return DeleteSubItem(pisteen);
+            var item = SubItems.FirstOrDefault(a => a.Number == number);
+	        return DeleteSubItem(item);
         }
 
 	    public bool DeleteSubItem(TSelf zenvoriaMenuItem)
