@@ -197,12 +197,13 @@ namespace WPF
                 throw new Exception("Parent has to be System.Windows.Controls.Grid");
             }
 
-            // Before the state changes, the current width is saved as the width to restore. A
-            // finite defaultWidth above 240 overrides it, so SetIsExpanded(true, 300) on an
-            // expanded aside sets the column to 300, while a value of 200 keeps ActualWidth.
-            if (IsExpanded || (defaultWidth.HasValue && defaultWidth > _defaultContentWidth && !double.IsNaN(defaultWidth.Value) && !double.IsInfinity(defaultWidth.Value)))
+            // Before the state changes, an expanded aside's current width is saved as the width to
+            // restore. A finite defaultWidth above 240 overrides it, also on a collapsed aside, so
+            // SetIsExpanded(true, 300) sets the column to 300, while a value of 200 keeps ActualWidth.
+            var useDefaultWidth = defaultWidth.HasValue && defaultWidth > _defaultContentWidth && !double.IsNaN(defaultWidth.Value) && !double.IsInfinity(defaultWidth.Value);
+            if (IsExpanded || useDefaultWidth)
             {
-                _prevExpandedWidth = defaultWidth.HasValue && defaultWidth > _defaultContentWidth && !double.IsNaN(defaultWidth.Value) && !double.IsInfinity(defaultWidth.Value)
+                _prevExpandedWidth = useDefaultWidth
                     ? defaultWidth.Value
                     : ActualWidth;
             }
