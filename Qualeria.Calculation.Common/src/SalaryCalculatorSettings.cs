@@ -236,9 +236,8 @@ namespace Qualeria.Calculation.Common
             else // Unlocked mode: We recalculate the salary even though it may not have been changed.
             { 
                 // Salary is SalaryWithCosts divided by both factors, so 300 with factors 1.54 and
-                // 1.304 gives about 149.39. Multiplying and then dividing by HoursPerDay leaves
-                // the value unchanged, unless HoursPerDay is 0, which yields NaN.
-                settings.Salary = settings.SalaryWithCosts / ((double)factor1 * (double)factor2) * settings.HoursPerDay / settings.HoursPerDay;
+                // 1.304 gives about 149.39, also when HoursPerDay is 0.
+                settings.Salary = settings.SalaryWithCosts / ((double)factor1 * (double)factor2);
             }
 
             // SumLaborCost

@@ -52,6 +52,13 @@ namespace Qualeria.Tests.CommonRest
             settings.UpdateBreakEvenCost( 50 );
             Assert.Equal( 250, settings.SalaryWithCosts );
             Assert.Equal( 360m, settings.SumSalary );
+
+            // Settings without hours per day still give a salary that the markup item can take
+            var noHours = new SalaryCalculatorSettings();
+            noHours.SetDefaultValues( 300, 20, setPercentages: false );
+            Assert.Equal( 300, noHours.Salary );
+            Assert.True( SalaryCalculatorSettings.SetSalaryDataForMarkupItem( item, SalaryCalculatorSettings.Save( noHours ) ) );
+            Assert.Equal( 300m, item.PricePieceWork );
         }
 
         [Fact]
