@@ -139,6 +139,16 @@ namespace Qualeria.Tests.CommonDtos
             Assert.Equal(new[] { "Carpenter", "Plank 48x98" }, byInterior.Select(i => i.Name).OrderBy(n => n));
             Assert.Equal(new[] { "Plank 48x98" }, byDelivery.Select(i => i.Name));
             Assert.Empty(new OrderItemsFilter(_calculation, FilterAction.Include).GetOrderItemsByTags(Enumerable.Empty<Tag>()));
+
+            // Union keeps every item under a post with the tag; intersection also wants the post's
+            // and edge's other tags in use, which only the wall's plank carries
+            var union = new OrderItemsFilter(_calculation, FilterAction.Union).GetOrderItemsByTags(new[] { _facade });
+            var intersection = new OrderItemsFilter(_calculation, FilterAction.Intersection).GetOrderItemsByTags(new[] { _facade });
+            Assert.Equal(new[] { "Carpenter", "Plank 48x98", "Screws" }, union.Select(i => i.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "Plank 48x98" }, intersection.Select(i => i.Name));
+
+            // The post tags asked for are only the searched ones
+            Assert.Equal(new[] { _wall.ID }, new OrderItemsFilter(_calculation).GetPostTags(new[] { _interior }).Select(t => t.ObjectId));
         }
 
         [Fact]

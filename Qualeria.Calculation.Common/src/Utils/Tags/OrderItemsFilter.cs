@@ -118,7 +118,7 @@ namespace Qualeria.Calculation.Common.Utils.Tags
         {
             var allPosts = _calculation.AllItems.Select<KeyValuePair<Guid, Item>, Item>(i => i.Value).OfType<IPost>();
             var allPostIds = allPosts.Select(p => p.ID);
-            return _calculation.AllSelectedTags.Where(t => allPostIds.Contains(t.ObjectId));
+            return _calculation.AllSelectedTags.Where(t => allPostIds.Contains(t.ObjectId) && searchedTags.Any(s => s.Id == t.Tag.Id));
         }
 
         public List<OrderItem> GetOrderItemsByTags(IEnumerable<Tag> selectedTags)
@@ -137,7 +137,7 @@ namespace Qualeria.Calculation.Common.Utils.Tags
                     {
                         var postSelectedTags = GetSelectedTagsForObjectId(edg.SourceID);
                         var resourceSelectedTags = GetSelectedTagsForObjectId(edg.ID);
-                        if (_filterAction == FilterAction.Union)
+                        if (_filterAction == FilterAction.Intersection)
                         {
                             bool selected = SelectedPostTags.All(t => postSelectedTags.Select(i => i.AssignedTag.TagId).Contains(t.Id));
                             bool access = true;
