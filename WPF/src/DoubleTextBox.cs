@@ -200,7 +200,7 @@ namespace WPF
 					// ulong is tried first so values above long.MaxValue survive. Negative text
 					// fails here and falls through to long: "-1500" shows as "-1,500". No decimal
 					// point is allowed, so "12.5" stays unchanged.
-					if ( ulong.TryParse( Text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, OverrideCultureInfo.NumberFormat, out u ) )
+					if ( ulong.TryParse( Text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowDecimalPoint, OverrideCultureInfo.NumberFormat, out u ) )
 					{
 						if ( _formatString != null )
 						{
@@ -213,7 +213,7 @@ namespace WPF
 
 						return;
 					}
-					else if ( long.TryParse( Text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, OverrideCultureInfo.NumberFormat, out i ) )
+					else if ( long.TryParse( Text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowDecimalPoint, OverrideCultureInfo.NumberFormat, out i ) )
 					{
 						if ( _formatString != null )
 						{

@@ -6,6 +6,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Data;
 
@@ -85,8 +86,10 @@ namespace WPF
 
             var stringValue = value.ToString();
             // The first attempt uses the culture's own separators and allows group separators and
-            // surrounding spaces.
-            if (double.TryParse(stringValue, NumberStyles.Float | NumberStyles.AllowThousands | NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite, culture, out result))
+            // surrounding spaces. With SeparatorIndependent, a group separator not followed by
+            // exactly three digits, as in "1,5" under en-US, is read as a decimal one by the retry.
+            var groupStyle = SeparatorIndependent && Regex.IsMatch(stringValue, Regex.Escape(culture.NumberFormat.NumberGroupSeparator) + @"(?!\d{3}(\D|$))") ? NumberStyles.None : NumberStyles.AllowThousands;
+            if (double.TryParse(stringValue, NumberStyles.Float | groupStyle | NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite, culture, out result))
                 return result;
             if (SeparatorIndependent)
             {

@@ -27,7 +27,7 @@ namespace WPF
             // Blank or unparsable text gives null.
             if (string.IsNullOrWhiteSpace((string)value))
                 return null;
-            if (int.TryParse(value.ToString(), NumberStyles.Integer | NumberStyles.AllowThousands, Thread.CurrentThread.CurrentCulture, out int result))
+            if (int.TryParse(value.ToString(), NumberStyles.Integer | NumberStyles.AllowThousands | NumberStyles.AllowDecimalPoint, Thread.CurrentThread.CurrentCulture, out int result))
                 return result;
             return null;
         }

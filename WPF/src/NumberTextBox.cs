@@ -234,7 +234,7 @@ namespace WPF
                 default:
                     // Unsigned parsing is tried first so values above long.MaxValue still format;
                     // a negative such as "-5" fails here and is handled by the long parse below.
-                    if (ulong.TryParse(Text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, OverrideCultureInfo.NumberFormat, out var resultUInt64))
+                    if (ulong.TryParse(Text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowDecimalPoint, OverrideCultureInfo.NumberFormat, out var resultUInt64))
                     {
                         if (!(_formatString is null))
                             Text = resultUInt64.ToString(_formatString, OverrideCultureInfo);
@@ -243,7 +243,7 @@ namespace WPF
                     }
                     else
                     {
-                        if (long.TryParse(Text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, OverrideCultureInfo.NumberFormat, out var resultInt64))
+                        if (long.TryParse(Text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowDecimalPoint, OverrideCultureInfo.NumberFormat, out var resultInt64))
                         {
                             if (!(_formatString is null))
                                 Text = resultInt64.ToString(_formatString, OverrideCultureInfo);
@@ -400,7 +400,7 @@ namespace WPF
 
             // Values that are not strings become null through the as cast, fail to parse and are
             // reported invalid.
-            if (!long.TryParse(value as string, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, ci, out i))
+            if (!long.TryParse(value as string, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowDecimalPoint, ci, out i))
                 vr = new ValidationResult(false, ErrorContent);
             else if (i < Min || i > Max)
                 vr = new ValidationResult(false, ErrorContent);
