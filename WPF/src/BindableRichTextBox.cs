@@ -228,7 +228,9 @@ namespace WPF
       LostFocus -= BindableRichTextBox_LostFocus;
       TextChanged -= BindableRichTextBox_TextChanged;
       _inLostFocus = true;
-      this.Document = null;
+      // A bound Document is left alone, so the binding and its source keep the document.
+      if (BindingOperations.GetBinding(this, DocumentProperty) == null)
+        this.Document = null;
     }
     /// <summary>
     /// Announcing Copy for file drops lets them reach PreviewDrop.

@@ -221,8 +221,8 @@ namespace WPF
             // Depth-first over the visual tree below dependencyObject, which is not itself tested.
             // A child that is not a T is searched beneath. A child that is a T is returned when
             // childName is null or empty, or when it is a FrameworkElement with that Name. A T
-            // whose name does not match is skipped without searching its children, so a same-typed
-            // element nested inside another T is not found by name.
+            // whose name does not match is searched beneath, so a same-typed element nested inside
+            // another T is found by name too.
             if (dependencyObject != null)
             {
                 int childrenCount = VisualTreeHelper.GetChildrenCount(dependencyObject);
@@ -249,6 +249,8 @@ namespace WPF
                             foundChild = child as T;
                             break;
                         }
+                        foundChild = TryFindChild<T>(child, childName);
+                        if (foundChild != null) break;
                     }
                     else
                     {
